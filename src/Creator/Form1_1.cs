@@ -152,13 +152,10 @@ namespace Creator
 					}
 
 					fileorgina = P_new_cd + "\\" + filepath;
-					dirtmp = "tmp";
-					if( !Directory.Exists(dirtmp))
-					{
-						Directory.CreateDirectory(dirtmp);
-					}
-
-					dirtmp = dirtmp + "\\" + filepath;
+					dirtmp = "tmp" + "\\" + filepath;
+					// The parked copy keeps its path relative to the disc, so its folder under tmp
+					// is made first.
+					new FileInfo(dirtmp).Directory.Create();
 
 					// A ".org" file marks a patched file. The patched copy is parked under tmp and
 					// the original takes back its name. Restore_Patch undoes exactly this, so the
@@ -393,9 +390,9 @@ namespace Creator
 				// The trailing backslash makes Substring(dir_lenght) return the name relative to
 				// dir with no leading separator. "D:\CD" becomes "D:\CD\" (length 6), so
 				// "D:\CD\I386" is listed as "I386".
-				if(dir.EndsWith("\\") == false)
+				if(dir.EndsWith(Path.DirectorySeparatorChar.ToString()) == false)
 				{
-					dir = dir + "\\";
+					dir = dir + Path.DirectorySeparatorChar;
 				}
 
 

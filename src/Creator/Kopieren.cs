@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
+using static Creator.Module;
 
 namespace Creator
 {
@@ -247,6 +248,7 @@ namespace Creator
 				if(to.Exists != true)
 				{
 					to.Create();
+					to.Refresh();
 				}
 			
 				// Normal clears read-only and other flags on the target folder.

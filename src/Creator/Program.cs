@@ -1,0 +1,14 @@
+namespace Creator
+{
+	using System;
+	using System.Windows.Forms;
+
+	public class Program
+	{
+		[STAThread]
+		public static void Main()
+		{
+			Application.Run(new Form1());
+		}
+	}
+}

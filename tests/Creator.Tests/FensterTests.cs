@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Creator.Tests
+{
+	public class FensterTests
+	{
+		[Fact]
+		public void Startet_und_beschriftet_aus_der_Sprachdatei_neu()
+		{
+			using (var u = new Umgebung())
+			{
+				Assert.Equal("Unattended-CD-Ersteller", u.F.Text);
+				Assert.Equal("Quell-CD", u.Feld<TabPage>("tP_quell_cd").Text);
+				Assert.Equal("an", u.Feld<MenuItem>("mI_on").Text);
+				Assert.Equal("1.0", u.Feld<Label>("l_lang_version").Text);
+
+				File.WriteAllText(Path.Combine(u.Ordner, "lang", "english.lng"),
+					"[Info]\r\nversion=2.5\r\ncredits=\"Anna|anna@example.org;Ben\"\r\n\r\n[Form1]\r\nb_quelle=Source...\r\nch_NET_IP=IP\r\ngB_about_lang=File {lang}\r\n");
+				u.F.Dispose();
+				u.Starten();
+				var sprache = u.Feld<ComboBox>("cB_sprache");
+				sprache.SelectedIndex = sprache.Items.IndexOf("english.lng");
+				Assert.Equal("Source...", u.Feld<Button>("b_quelle").Text);
+				Assert.Equal("IP", u.Feld<ListView>("lV_NET").Columns[3].Text);
+				Assert.Equal("File english.lng", u.Feld<GroupBox>("gB_about_lang").Text);
+				Assert.Equal("Anna, Ben", u.Feld<LinkLabel>("lL_lang_credits").Text);
+				Assert.Equal("mailto:anna@example.org", u.Feld<LinkLabel>("lL_lang_credits").Links[0].LinkData);
+				Assert.Contains("langFile=english.lng", File.ReadAllText(Path.Combine(u.Ordner, "config.cfg")));
+			}
+		}
+
+		[Fact]
+		public void Liest_die_Quell_CD()
+		{
+			using (var u = new Umgebung())
+			{
+				u.Datei("I386/winnt.sif", "[UserData]\r\nComputerName=PC7\r\n");
+				u.Lesen();
+				Assert.Equal("Windows XP Professional", u.Feld<Label>("l_windows_OS").Text);
+				Assert.Equal("Deutsch", u.Feld<Label>("l_windows_language").Text);
+				Assert.Equal("1", u.Feld<Label>("l_windows_sp").Text);
+				Assert.Equal("07/01/2001,5.1.2600.0", u.Feld<Label>("l_windows_driver").Text);
+				Assert.Equal("PC7", u.Feld<TextBox>("tB_comp_name").Text);
+				Assert.True(u.Feld<GroupBox>("gB_ziel").Enabled);
+				Assert.False(u.Feld<TabPage>("tP_done").Enabled);
+			}
+		}
+
+		[Fact]
+		public void Bearbeitet_die_Quelle_und_entfernt_markierte_Lite_Ordner()
+		{
+			using (var u = new Umgebung())
+			{
+				u.Datei("VALUEADD/a.bin", new string('x', 1024 * 1024));
+				u.Datei("EIGEN/b.txt", "b");
+				u.Datei("I386/LANG/c.txt", "c");
+				u.Bearbeiten();
+				Assert.True(u.Feld<TabPage>("tP_done").Enabled);
+				Assert.True(Directory.Exists(Path.Combine(u.Cpu, "hotfixes")));
+				var lite = u.Feld<ListView>("lV_done_lite_dir_remove");
+				var zeilen = lite.Items.Cast<ListViewItem>().ToDictionary(i => i.Text.Replace('/', '\\'), i => i.SubItems[1].Text);
+				Assert.Equal(new[] { "EIGEN", "I386\\LANG", "VALUEADD" }, zeilen.Keys.OrderBy(k => k).ToArray());
+				Assert.Equal(1.0.ToString("#,##0.00"), zeilen["VALUEADD"]);
+
+				lite.Items.Cast<ListViewItem>().First(i => i.Text == "VALUEADD").Checked = true;
+				u.Klick("b_done_lite");
+				Assert.False(Directory.Exists(Path.Combine(u.Quelle, "VALUEADD")));
+				Assert.True(Directory.Exists(Path.Combine(u.Quelle, "EIGEN")));
+				Assert.DoesNotContain("VALUEADD", lite.Items.Cast<ListViewItem>().Select(i => i.Text));
+			}
+		}
+
+		[Fact]
+		public void Kopieren_kopiert_einen_Baum()
+		{
+			using (var u = new Umgebung())
+			{
+				string von = Path.GetDirectoryName(u.Datei("I386/SUB/x.txt", "x")), ziel = Path.Combine(u.Ordner, "neu");
+				u.Datei("I386/SUB/A/y.txt", "y");
+				Assert.True(new Kopieren(u.F.language).Xcopy(von, ziel));
+				Assert.Equal("x", File.ReadAllText(Path.Combine(ziel, "x.txt")));
+				Assert.Equal("y", File.ReadAllText(Path.Combine(ziel, "A", "y.txt")));
+			}
+		}
+
+		[Fact]
+		public void Update_holt_win_cfg_von_der_Adresse_aus_config_cfg()
+		{
+			using (var u = new Umgebung())
+			{
+				string neu = u.Datei("neu.cfg", "[Windows XP Home Edition]\r\nbootloader=xpboot.img\r\n");
+				u.F.config.Add("[main]", "update", new Uri(neu).AbsoluteUri, true);
+				u.Klick("b_about_update");
+				Assert.Equal(File.ReadAllText(neu), File.ReadAllText(Path.Combine(u.Ordner, "win.cfg")));
+			}
+		}
+	}
+}

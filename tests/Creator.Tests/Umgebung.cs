@@ -1,0 +1,124 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Creator.Tests
+{
+	/// <summary>
+	/// A program folder (language file, config.cfg, win.cfg, boot image, as shipped) holding a
+	/// made-up source disc "cd"; Form1 is started in it as the current folder.
+	/// </summary>
+	public class Umgebung : IDisposable
+	{
+		public readonly string Ordner, Quelle, Cpu;
+		public Form1 F;
+
+		public Umgebung()
+		{
+			string bin = AppDomain.CurrentDomain.BaseDirectory;
+			Ordner = Path.Combine(Path.GetTempPath(), "creator_" + Guid.NewGuid().ToString("N"));
+			Quelle = Path.Combine(Ordner, "cd");
+			Cpu = Path.Combine(Quelle, "I386");
+			Directory.CreateDirectory(Path.Combine(Ordner, "lang"));
+			foreach (string f in new[] { "config.cfg", "win.cfg", "xpboot.img", Path.Combine("lang", "deutsch.lng") })
+			{
+				File.Copy(Path.Combine(bin, f), Path.Combine(Ordner, f));
+			}
+			// The disc's Windows is known to win.cfg, so CheckWinCFG asks nothing.
+			File.AppendAllText(Path.Combine(Ordner, "win.cfg"), "cdLabel.Deutsch=WXPPRO_DE\r\nlocalgroup.Deutsch=\"Administratoren;Benutzer\"\r\n");
+			Datei("I386/prodspec.ini", "[Product Specification]\r\nProduct=Windows XP Professional\r\nLocalization=Deutsch\r\n");
+			Datei("I386/dosnet.inf", "[Version]\r\nDriverVer=07/01/2001,5.1.2600.0\r\n\r\n[Miscellaneous]\r\nServicePack=1\r\n");
+			Datei("I386/winnt.sif", "[Data]\r\nMsDosInitiated=0\r\n");
+			Datei("I386/txtsetup.sif", "");
+			Datei("settings.txt", "");
+			// The code reads WINNT.SIF, TXTSETUP.SIF and SETTINGS.TXT and writes them in lower
+			// case; on Windows that is one file, here links make it one.
+			Link("I386/WINNT.SIF", "winnt.sif");
+			Link("I386/TXTSETUP.SIF", "txtsetup.sif");
+			Link("SETTINGS.TXT", "settings.txt");
+			// reg.ex_ on the disc keeps include_Reg_exe from asking.
+			Datei("I386/reg.ex_", "");
+			Environment.CurrentDirectory = Ordner;
+			Starten();
+		}
+
+		/// <summary>Starts the program's window; shown, so that its lists keep a selection.</summary>
+		public void Starten()
+		{
+			F = new Form1();
+			F.Show();
+		}
+
+		public string Datei(string rel, string text)
+		{
+			string p = Path.Combine(Quelle, rel);
+			Directory.CreateDirectory(Path.GetDirectoryName(p));
+			File.WriteAllText(p, text);
+			return p;
+		}
+
+		private void Link(string rel, string ziel)
+		{
+			Process.Start("ln", "-s " + ziel + " " + Path.Combine(Quelle, rel)).WaitForExit();
+		}
+
+		public T Feld<T>(string name)
+		{
+			return (T) typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(F);
+		}
+
+		/// <summary>Clicks a control the way the window does: through its Click event.</summary>
+		public void Klick(string name)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Feld<Control>(name), new object[] { EventArgs.Empty });
+		}
+
+		/// <summary>Selects a row as the user does; the list keeps it once it has its window.</summary>
+		public void Waehle(string liste, int i)
+		{
+			ListView l = Feld<ListView>(liste);
+			IntPtr h = l.Handle;
+			l.SelectedItems.Clear();
+			l.Items[i].Selected = true;
+		}
+
+		/// <summary>Reads the disc as b_quelle does after its folder dialog.</summary>
+		public void Lesen()
+		{
+			Feld<Label>("l_quelle").Text = Quelle;
+			Assert.True(F.ReadWindowsInfo(Cpu));
+		}
+
+		/// <summary>Reads the disc and edits it in place, which opens the pages.</summary>
+		public void Bearbeiten()
+		{
+			Lesen();
+			Klick("b_quelle_direkt_bearbeiten");
+		}
+
+		/// <summary>Starts the program anew in the same folder and reads the disc again.</summary>
+		public void Neu()
+		{
+			F.Dispose();
+			Starten();
+			Lesen();
+		}
+
+		public string Lies(string rel)
+		{
+			return File.ReadAllText(Path.Combine(Quelle, rel));
+		}
+
+		public void Dispose()
+		{
+			F.Dispose();
+			Environment.CurrentDirectory = Path.GetTempPath();
+			Directory.Delete(Ordner, true);
+		}
+	}
+}
