@@ -1,7 +1,6 @@
 namespace Creator
 {
 	using System;
-	using System.Collections;
 	using System.Diagnostics;
 	using System.IO;
 	using System.Text;
