@@ -492,6 +492,7 @@ namespace Creator
 		{
 			Process p = new Process();
 			string label, iso, args, ausser = "";
+			string[] ordner = new string[lB_soft.Items.Count];
 			long groesse = long.MaxValue, frei;
 			int i, n = lB_soft.Items.Count, disk = 0;
 			long[] platz = new long[n];
@@ -507,8 +508,8 @@ namespace Creator
 				frei = groesse - cd_size;
 				for (i = 0; i < n; i++)
 				{
-					iso = P_software + "\\" + lB_soft.Items[i].ToString();
-					platz[i] = Directory.Exists(iso) ? calculate_size(new DirectoryInfo(iso)) : 0;
+					ordner[i] = P_software + "\\" + lB_soft.Items[i].ToString();
+					platz[i] = Directory.Exists(ordner[i]) ? calculate_size(new DirectoryInfo(ordner[i])) : 0;
 					frei += platz[i];
 				}
 				for (i = 0; i < n; i++)
@@ -521,7 +522,7 @@ namespace Creator
 					}
 					frei -= platz[i];
 					auf[i] = disk;
-					if (disk != 0) ausser += " -x \"" + Path.GetFullPath(P_software + "\\" + lB_soft.Items[i].ToString()) + "\"";
+					if (disk != 0) ausser += " -x \"" + Path.GetFullPath(ordner[i]) + "\"";
 				}
 				label = win_cfg.Get("[" + l_windows_OS.Text + "]", "cdLabel." + l_windows_language.Text);
 				p.StartInfo.FileName = "mkisofs";
@@ -537,7 +538,7 @@ namespace Creator
 					}
 					for (i = 0; i < n && k != 0; i++)
 					{
-						if (auf[i] == k) args += string.Format(" \"Software/{0}/={1}\"", lB_soft.Items[i].ToString(), Path.GetFullPath(P_software + "\\" + lB_soft.Items[i].ToString()));
+						if (auf[i] == k) args += string.Format(" \"Software/{0}/={1}\"", lB_soft.Items[i].ToString(), Path.GetFullPath(ordner[i]));
 					}
 					Start_exe(p, args);
 					if (p.ExitCode != 0) throw new Exception("mkisofs " + args + ": " + p.ExitCode.ToString());

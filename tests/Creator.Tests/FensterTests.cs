@@ -99,11 +99,6 @@ namespace Creator.Tests
 			}
 		}
 
-		private static T Feld<T>(object o, string name)
-		{
-			return (T) o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
-		}
-
 		[Fact]
 		public void Dialoge_pruefen_ihre_Eingaben()
 		{
@@ -113,24 +108,24 @@ namespace Creator.Tests
 				foreach (var n in new[] { Tuple.Create("KB123456.EXE", true), Tuple.Create("setup", false), Tuple.Create("WindowsXP-KB1.exe", false), Tuple.Create("a.b.exe", false) })
 				{
 					my.tB_datei_name_kurz.Text = n.Item1;
-					Assert.Equal(n.Item2, Feld<Button>(my, "b_ok").Enabled);
+					Assert.Equal(n.Item2, Umgebung.Feld<Button>(my, "b_ok").Enabled);
 				}
 
 				var lg = new localgroup(u.F.language, "Administratoren;;Benutzer;Gäste", new System.Drawing.Point(5, 5));
-				var liste = Feld<CheckedListBox>(lg, "cLB_localgroup");
+				var liste = Umgebung.Feld<CheckedListBox>(lg, "cLB_localgroup");
 				Assert.Equal(3, liste.Items.Count);
 				liste.SetItemChecked(0, true);
 				liste.SetItemChecked(2, true);
-				typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Feld<Button>(lg, "b_ok"), new object[] { EventArgs.Empty });
+				Umgebung.Klick(Umgebung.Feld<Button>(lg, "b_ok"));
 				Assert.Equal("Administratoren;Gäste", lg.groups);
 
 				var w = new wincfg(u.F.language, "Windows XP Professional, Deutsch");
 				Assert.Equal("Windows XP Professional, Deutsch", w.Text);
 				w.tB_label.Text = "WXPPRO_DE";
-				Assert.False(Feld<Button>(w, "b_ok").Enabled);
+				Assert.False(Umgebung.Feld<Button>(w, "b_ok").Enabled);
 				w.lB_localgroup.Items.Add("Benutzer");
 				w.tB_label_TextChanged(null, null);
-				Assert.True(Feld<Button>(w, "b_ok").Enabled);
+				Assert.True(Umgebung.Feld<Button>(w, "b_ok").Enabled);
 			}
 		}
 	}

@@ -69,13 +69,23 @@ namespace Creator.Tests
 
 		public T Feld<T>(string name)
 		{
-			return (T) typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(F);
+			return Feld<T>(F, name);
+		}
+
+		public static T Feld<T>(object o, string name)
+		{
+			return (T) o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 		}
 
 		/// <summary>Clicks a control the way the window does: through its Click event.</summary>
 		public void Klick(string name)
 		{
-			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Feld<Control>(name), new object[] { EventArgs.Empty });
+			Klick(Feld<Control>(name));
+		}
+
+		public static void Klick(Control c)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
 		}
 
 		/// <summary>Selects a row as the user does; the list keeps it once it has its window.</summary>
