@@ -45,6 +45,9 @@ namespace Creator
 				// winnt.sif starts from its file, so keys the form doesn't hold stay.
 				winsif.read_file(true);
 				winsif.Add("[Unattended]", "OemPreinstall", "Yes", true);
+				// Setup started from the CD takes winnt.sif as its answer file only with these.
+				winsif.Add("[Data]", "MsDosInitiated", false, "0", true, true);
+				winsif.Add("[Data]", "UnattendedInstall", false, "Yes", true, true);
 				Setze(winsif, "[Unattended]", "TargetPath", rB_win_dir_custom.Checked ? tB_win_ordner.Text : "", true);
 				// The driver folders are given relative to $OEM$\$1, e.g. "Drivers\name".
 				s = "";
@@ -255,6 +258,14 @@ namespace Creator
 					}
 				}
 				w.Close();
+
+				// cmdlines.txt: setup runs these commands at the end of its GUI part.
+				w = new StreamWriter(P_oem + "\\cmdlines.txt", false, Encoding.Default);
+				w.WriteLine("[COMMANDS]");
+				w.WriteLine("\"konten.cmd\"");
+				if (File.Exists(P_autologin_reg)) w.WriteLine("\"cmd /c regedit /s %SystemRoot%\\system32\\autologin.reg\"");
+				w.WriteLine("\"RunOnceEx.cmd\"");
+				w.Close();
 			}
 			catch (Exception e)
 			{
@@ -416,7 +427,12 @@ namespace Creator
 		{
 			try
 			{
-				new System.Net.WebClient().DownloadFile(config.Get("[main]", "update"), win_cfg.Path_to_WinNT_sif);
+				// Downloaded beside win.cfg first: a failed download leaves win.cfg as it was.
+				string neu = win_cfg.Path_to_WinNT_sif + ".neu";
+				new System.Net.WebClient().DownloadFile(config.Get("[main]", "update"), neu);
+				File.Copy(neu, win_cfg.Path_to_WinNT_sif, true);
+				File.Delete(neu);
+				win_cfg.read_file(false);
 			}
 			catch (Exception ex)
 			{
@@ -426,11 +442,15 @@ namespace Creator
 
 		private void b_hotfix_integrieren_Click(object sender, System.EventArgs e)
 		{
+			string s;
+
 			try
 			{
 				File.Copy(l_hotfix.Text, P_hotfixes + "\\" + l_hotfix_name.Text, true);
-				lB_hotfixes.Items.Add(l_hotfix_name.Text);
-				cd_settings.Add("[Hotfixes]", l_hotfix_name.Text, "", true);
+				// An .exe hotfix runs quiet, without backup and without restart.
+				s = l_hotfix_name.Text.ToLower().EndsWith(".exe") ? "/Q /N /Z" : "";
+				lB_hotfixes.Items.Add((l_hotfix_name.Text + " " + s).Trim());
+				cd_settings.Add("[Hotfixes]", l_hotfix_name.Text, s, true);
 				hotfixes_changed = true;
 				b_hotfix_integrieren.Enabled = false;
 				calculate_custom_size();

@@ -879,7 +879,6 @@ namespace Creator
 			cddir=null;
 
 			c_a = ";".ToCharArray();
-			copy = new Kopieren(language);
 			myEnumerator = lB_soft.Items.GetEnumerator();
 
 			while(myEnumerator.MoveNext())
@@ -907,6 +906,8 @@ namespace Creator
 					}
 					if(Directory.Exists(cddir))
 					{
+						// Xcopy closes its window, so each copy gets a new one.
+						copy = new Kopieren(language);
 						copy.Xcopy(cddir, hddir);
 					}
 				}

@@ -19,6 +19,8 @@ namespace Creator.Tests
 		{
 			using (var u = new Umgebung())
 			{
+				// A source disc's winnt.sif, if any, holds no [Data].
+				u.Datei("I386/winnt.sif", "");
 				u.Bearbeiten();
 				string[] key = { "ABCDE", "FGHIJ", "KLMNO", "PQRST", "UVWXY" };
 				for (int i = 0; i < 5; i++) u.Feld<TextBox>("tB_product_key_" + (i + 1)).Text = key[i].ToLower();
@@ -40,8 +42,8 @@ namespace Creator.Tests
 				u.Feld<TextBox>("tB_user_ordner").Text = "D:\\Profile";
 				u.Klick("b_done");
 
-				string sif = u.Lies("I386/winnt.sif");
-				foreach (string z in new[] { "MsDosInitiated=0", "OemPreinstall=Yes", "TargetPath=\"\\WIN\"", "ProductKey=\"ABCDE-FGHIJ-KLMNO-PQRST-UVWXY\"",
+				string sif = u.Lies("I386/winnt.sif").Replace(Environment.NewLine, "\r\n");
+				foreach (string z in new[] { "[Data]\r\nMsDosInitiated=\"0\"\r\nUnattendedInstall=\"Yes\"", "OemPreinstall=Yes", "TargetPath=\"\\WIN\"", "ProductKey=\"ABCDE-FGHIJ-KLMNO-PQRST-UVWXY\"",
 					"ComputerName=PC_EINS", "Xresolution=1024", "YResolution=768", "Vrefresh=85", "BitsPerPel=32", "JoinDomain=\"FIRMA\"",
 					"DomainAdmin=\"chef\"", "DomainAdminPassword=\"geheim\"", "AdminPassword=\"root pw\"", "ProfilesDir=\"D:\\Profile\"" })
 				{
@@ -155,6 +157,8 @@ namespace Creator.Tests
 				Assert.Contains("\"DefaultUserName\"=\"ben\"", reg);
 				Assert.Contains("\"AutoAdminLogon\"=\"1\"", reg);
 				Assert.Contains("AutoLogon=Yes", u.Lies("I386/winnt.sif"));
+				Assert.Equal("[COMMANDS]\r\n\"konten.cmd\"\r\n\"cmd /c regedit /s %SystemRoot%\\system32\\autologin.reg\"\r\n\"RunOnceEx.cmd\"\r\n",
+					u.Lies("$OEM$/cmdlines.txt").Replace(Environment.NewLine, "\r\n"));
 
 				u.Neu();
 				var lV = u.Feld<ListView>("lV_user");
@@ -169,6 +173,8 @@ namespace Creator.Tests
 				u.Klick("b_done");
 				Assert.False(File.Exists(Path.Combine(u.Quelle, "$OEM$", "$$", "system32", "autologin.reg")));
 				Assert.DoesNotContain("ben", File.ReadAllText(Path.Combine(u.Quelle, "$OEM$", "$$", "system32", "konten.cmd")));
+				Assert.DoesNotContain("autologin.reg", u.Lies("$OEM$/cmdlines.txt"));
+				Assert.Contains("\"RunOnceEx.cmd\"", u.Lies("$OEM$/cmdlines.txt"));
 			}
 		}
 

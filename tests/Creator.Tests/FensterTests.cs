@@ -75,15 +75,22 @@ namespace Creator.Tests
 		}
 
 		[Fact]
-		public void Kopieren_kopiert_einen_Baum()
+		public void Ziel_holt_die_Software_aller_Disks()
 		{
 			using (var u = new Umgebung())
 			{
-				string von = Path.GetDirectoryName(u.Datei("I386/SUB/x.txt", "x")), ziel = Path.Combine(u.Ordner, "neu");
-				u.Datei("I386/SUB/A/y.txt", "y");
-				Assert.True(new Kopieren(u.F.language).Xcopy(von, ziel));
-				Assert.Equal("x", File.ReadAllText(Path.Combine(ziel, "x.txt")));
-				Assert.Equal("y", File.ReadAllText(Path.Combine(ziel, "A", "y.txt")));
+				u.Datei("Software/Programm1/x.txt", "x");
+				u.Datei("Software/Programm1/A/y.txt", "y");
+				u.Datei("Software/Werkzeug/z.txt", "z");
+				u.Datei("settings.txt", "[Software.Programm1]\r\nDirectory=Programm1\r\n[Software.Werkzeug]\r\nDirectory=Werkzeug\r\n");
+				u.Lesen();
+				// As b_ziel_Click sets it for an empty target, whose copy holds no Software folder.
+				string ziel = Path.Combine(u.Ordner, "neu");
+				u.F.P_software = ziel + "\\Software";
+				u.F.CheckSoft();
+				Assert.Equal("x", File.ReadAllText(Path.Combine(ziel, "Software", "Programm1", "x.txt")));
+				Assert.Equal("y", File.ReadAllText(Path.Combine(ziel, "Software", "Programm1", "A", "y.txt")));
+				Assert.Equal("z", File.ReadAllText(Path.Combine(ziel, "Software", "Werkzeug", "z.txt")));
 			}
 		}
 
@@ -96,6 +103,29 @@ namespace Creator.Tests
 				u.F.config.Add("[main]", "update", new Uri(neu).AbsoluteUri, true);
 				u.Klick("b_about_update");
 				Assert.Equal(File.ReadAllText(neu), File.ReadAllText(Path.Combine(u.Ordner, "win.cfg")));
+				Assert.Equal("xpboot.img", u.F.win_cfg.Get("[Windows XP Home Edition]", "bootloader"));
+				Assert.Equal("", u.F.win_cfg.Get("[Windows XP Professional]", "bootloader"));
+			}
+		}
+
+		[Fact]
+		public void Hilfe_oeffnet_die_Anleitung()
+		{
+			using (var u = new Umgebung())
+			{
+				var hilfe = u.Feld<ContextMenu>("cM_help");
+				typeof(ContextMenu).GetMethod("OnPopup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(hilfe, new object[] { EventArgs.Empty });
+				Assert.True(u.Feld<MenuItem>("mI_html").Enabled);
+				Assert.False(u.Feld<MenuItem>("mI_zentenia").Enabled);
+
+				// Mono opens no document through the shell; an executable in the manual's place
+				// shows which file the item starts.
+				string anleitung = Path.Combine(u.Ordner, "anleitung", "anleitung.htm"), offen = Path.Combine(u.Ordner, "offen.txt");
+				File.WriteAllText(anleitung, "#!/bin/sh\necho \"$0\" > " + offen + "\n");
+				System.Diagnostics.Process.Start("chmod", "+x " + anleitung).WaitForExit();
+				u.Feld<MenuItem>("mI_html").PerformClick();
+				for (int i = 0; i < 50 && !File.Exists(offen); i++) System.Threading.Thread.Sleep(100);
+				Assert.Equal(anleitung, File.ReadAllText(offen).Trim());
 			}
 		}
 

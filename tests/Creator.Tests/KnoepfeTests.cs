@@ -15,7 +15,7 @@ namespace Creator.Tests
 			using (var u = new Umgebung())
 			{
 				u.Bearbeiten();
-				foreach (string h in new[] { "KB1.EXE", "KB2.EXE" })
+				foreach (string h in new[] { "KB1.EXE", "KB2.CMD" })
 				{
 					// As b_hotfix_suchen_Click leaves it after its file dialog.
 					u.Feld<Label>("l_hotfix").Text = Path.Combine(u.Ordner, "x" + h);
@@ -23,7 +23,7 @@ namespace Creator.Tests
 					u.Feld<Label>("l_hotfix_name").Text = h;
 					u.Klick("b_hotfix_integrieren");
 				}
-				Assert.Equal("KB2.EXE", File.ReadAllText(Path.Combine(u.Cpu, "hotfixes", "KB2.EXE")));
+				Assert.Equal("KB2.CMD", File.ReadAllText(Path.Combine(u.Cpu, "hotfixes", "KB2.CMD")));
 				var lB = u.Feld<ListBox>("lB_hotfixes");
 				lB.SelectedIndex = 0;
 				u.Klick("b_hotfix_down");
@@ -31,22 +31,22 @@ namespace Creator.Tests
 
 				var inf = new WinNT_sif(Encoding.Default);
 				inf.read_file(Path.Combine(u.Cpu, "svcpack.inf"), false);
-				Assert.Equal("KB2.EXE;KB1.EXE", inf.Get("[SetupHotfixesToRun]"));
+				Assert.Equal("KB2.CMD;KB1.EXE /Q /N /Z", inf.Get("[SetupHotfixesToRun]"));
 				Assert.Equal("\\I386\\hotfixes", inf.Get("[SetupData]", "CatalogSubDir"));
 				Assert.Contains("[OptionalSrcDirs]", u.Lies("I386/dosnet.inf"));
 				Assert.Contains("hotfixes", u.Lies("I386/dosnet.inf"));
-				Assert.Contains("KB1.EXE", u.Lies("settings.txt"));
+				Assert.Contains("KB1.EXE=/Q /N /Z", u.Lies("settings.txt"));
 
 				u.Neu();
 				u.Klick("b_quelle_direkt_bearbeiten");
 				lB = u.Feld<ListBox>("lB_hotfixes");
-				Assert.Equal(new object[] { "KB2.EXE", "KB1.EXE" }, lB.Items.Cast<object>().ToArray());
+				Assert.Equal(new object[] { "KB2.CMD", "KB1.EXE /Q /N /Z" }, lB.Items.Cast<object>().ToArray());
 				lB.SelectedIndex = 0;
 				u.Klick("b_hotfix_remove");
-				Assert.False(File.Exists(Path.Combine(u.Cpu, "hotfixes", "KB2.EXE")));
+				Assert.False(File.Exists(Path.Combine(u.Cpu, "hotfixes", "KB2.CMD")));
 				inf.clear();
 				inf.read_file(Path.Combine(u.Cpu, "svcpack.inf"), false);
-				Assert.Equal("KB1.EXE", inf.Get("[SetupHotfixesToRun]"));
+				Assert.Equal("KB1.EXE /Q /N /Z", inf.Get("[SetupHotfixesToRun]"));
 			}
 		}
 

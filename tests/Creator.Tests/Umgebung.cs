@@ -10,7 +10,7 @@ using Xunit;
 namespace Creator.Tests
 {
 	/// <summary>
-	/// A program folder (language file, config.cfg, win.cfg, boot image, as shipped) holding a
+	/// A program folder (language file, config.cfg, win.cfg, boot image, manual, as shipped) holding a
 	/// made-up source disc "cd"; Form1 is started in it as the current folder.
 	/// </summary>
 	public class Umgebung : IDisposable
@@ -25,7 +25,8 @@ namespace Creator.Tests
 			Quelle = Path.Combine(Ordner, "cd");
 			Cpu = Path.Combine(Quelle, "I386");
 			Directory.CreateDirectory(Path.Combine(Ordner, "lang"));
-			foreach (string f in new[] { "config.cfg", "win.cfg", "xpboot.img", Path.Combine("lang", "deutsch.lng") })
+			Directory.CreateDirectory(Path.Combine(Ordner, "anleitung"));
+			foreach (string f in new[] { "config.cfg", "win.cfg", "xpboot.img", Path.Combine("lang", "deutsch.lng"), Path.Combine("anleitung", "anleitung.htm") })
 			{
 				File.Copy(Path.Combine(bin, f), Path.Combine(Ordner, f));
 			}
