@@ -432,7 +432,7 @@ namespace Creator
 				new System.Net.WebClient().DownloadFile(config.Get("[main]", "update"), neu);
 				File.Copy(neu, win_cfg.Path_to_WinNT_sif, true);
 				File.Delete(neu);
-				win_cfg.read_file(false);
+				win_cfg.read_file(true);
 			}
 			catch (Exception ex)
 			{
@@ -450,7 +450,6 @@ namespace Creator
 				// An .exe hotfix runs quiet, without backup and without restart.
 				s = l_hotfix_name.Text.ToLower().EndsWith(".exe") ? "/Q /N /Z" : "";
 				lB_hotfixes.Items.Add((l_hotfix_name.Text + " " + s).Trim());
-				cd_settings.Add("[Hotfixes]", l_hotfix_name.Text, s, true);
 				hotfixes_changed = true;
 				b_hotfix_integrieren.Enabled = false;
 				calculate_custom_size();

@@ -767,7 +767,6 @@ namespace Creator
 				if(MessageBox.Show(GetLocalisedString(language, "unknow_win_update"),l_windows_OS.Text + ", " + l, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
 				{
 					b_about_update_Click(b_about_update, null);
-					win_cfg.read_file(true);
 					CheckWinCFG();
 					return ;
 				}
