@@ -428,6 +428,7 @@ namespace Creator {
 			string driver_sec, id_sec;
 			string[] txt1;
 			raid r;
+			ArrayList schluessel;
 			string ordner;
 			string hw_id, drv_id;
 
@@ -473,6 +474,7 @@ namespace Creator {
 						m.read_file(P_cpu_dir + "\\" + "txtsetup.sif", false);
 						txt1 = win_nt.Get("[Disks]").Split(semikolon);
 						txt = win_nt.Get("[scsi]").Split(semikolon);
+						schluessel = new ArrayList();
 						enumerator = txt.GetEnumerator();
 						while (enumerator.MoveNext()) 
 						{
@@ -481,14 +483,13 @@ namespace Creator {
 							if (driver_sec.Length != 0) 
 							{
 								r.lB_treiber.Items.Add(driver_sec);
+								schluessel.Add(enumerator.Current);
 							}
 						}
 						if (r.ShowDialog() == DialogResult.OK)
 						{
-							// txt still holds the [scsi] keys here, so this index matches the
-							// dialog list only while every key above produced a non-empty name and
-							// was added.
-							driver_sec = txt[r.lB_treiber.SelectedIndex].ToString();
+							// schluessel holds the [scsi] keys of the listed names, in the dialog's order.
+							driver_sec = schluessel[r.lB_treiber.SelectedIndex].ToString();
 							driver_name = win_nt.Get("[scsi]", driver_sec).Split(punkt)[0].ToString().Trim(komma);
 							enumerator = win_nt.GetMore("[Files.scsi." + driver_sec + "]", "driver").GetEnumerator();
 							while (enumerator.MoveNext())

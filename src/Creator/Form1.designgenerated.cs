@@ -49,6 +49,8 @@ namespace Creator
                         }
                     }
                     b_quelle_auslesen.Enabled = true;
+                    // Kept so that a failed copy leaves P_cpu_dir on the source for the next target.
+                    string P_cpu_dir_quelle = P_cpu_dir;
                     // A source longer than 3 characters is a real folder, so its full path is
                     // swapped for the target. A drive root such as "D:\" only has its "D:" part
                     // swapped, so "D:\I386" with target "E:\new" becomes "E:\new\I386" and the
@@ -85,6 +87,7 @@ namespace Creator
                     Enabled = false;
                     if (!new Kopieren(language).Xcopy(l_quelle.Text, P_new_cd))
                     {
+                        P_cpu_dir = P_cpu_dir_quelle;
                         Enabled = true;
                     }
                     else
@@ -481,46 +484,62 @@ namespace Creator
         {
             Process TempProcess;
             string Temp_SP = null;
-            Enabled = false;
-            TempProcess = new Process();
-            // The service pack is unpacked into a temporary SP folder under the user's Templates
-            // folder, and the folder is removed again at 456.
-            Temp_SP = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Templates) + "\\SP";
-            // Cover_Patch and Restore_Patch enclose the whole integration, before extraction and
-            // after the update.
-            Cover_Patch();
-            System.IO.Directory.CreateDirectory(Temp_SP);
-            TempProcess.StartInfo.FileName = l_SP.Text;
-            TempProcess.StartInfo.Arguments = string.Format("-U -X:\"{0}\"", Temp_SP);
-            TempProcess.Start();
-            TempProcess.WaitForExit();
-            // update.exe is looked for in three fixed places, then anywhere below the unpacked
-            // folder.
-            TempProcess.StartInfo.FileName = Temp_SP + "\\update\\update.exe";
-            if (!(System.IO.File.Exists(TempProcess.StartInfo.FileName)))
+            Exception TempException = null;
+            try
             {
-                TempProcess.StartInfo.FileName = Temp_SP + "\\i386\\update\\update.exe";
+                Enabled = false;
+                TempProcess = new Process();
+                // The service pack is unpacked into a temporary SP folder under the user's Templates
+                // folder, and the folder is removed again at 456.
+                Temp_SP = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Templates) + "\\SP";
+                // Cover_Patch and Restore_Patch enclose the whole integration, before extraction and
+                // after the update.
+                Cover_Patch();
+                System.IO.Directory.CreateDirectory(Temp_SP);
+                TempProcess.StartInfo.FileName = l_SP.Text;
+                TempProcess.StartInfo.Arguments = string.Format("-U -X:\"{0}\"", Temp_SP);
+                TempProcess.Start();
+                TempProcess.WaitForExit();
+                // update.exe is looked for in three fixed places, then anywhere below the unpacked
+                // folder.
+                TempProcess.StartInfo.FileName = Temp_SP + "\\update\\update.exe";
+                if (!(System.IO.File.Exists(TempProcess.StartInfo.FileName)))
+                {
+                    TempProcess.StartInfo.FileName = Temp_SP + "\\i386\\update\\update.exe";
+                }
+                if (!(System.IO.File.Exists(TempProcess.StartInfo.FileName)))
+                {
+                    TempProcess.StartInfo.FileName = Temp_SP + "\\amd64\\update\\update.exe";
+                }
+                if (!(System.IO.File.Exists(TempProcess.StartInfo.FileName)))
+                {
+                    TempProcess.StartInfo.FileName = FindFile(Temp_SP, "update.exe");
+                }
+                // Runs the update against the new disc folder, so the service pack is integrated into
+                // the copied setup files.
+                TempProcess.StartInfo.Arguments = string.Format("-S:\"{0}\"", P_new_cd);
+                TempProcess.Start();
+                TempProcess.WaitForExit();
+                System.IO.Directory.Delete(Temp_SP, true);
+                // The setup files have changed, so the Windows details and sizes are read again.
+                ReadWindowsInfo();
+                Restore_Patch();
+                calculate_win_lite(P_new_cd);
+                calculate_custom_size();
+                Enabled = true;
             }
-            if (!(System.IO.File.Exists(TempProcess.StartInfo.FileName)))
+            catch (Exception ex)
             {
-                TempProcess.StartInfo.FileName = Temp_SP + "\\amd64\\update\\update.exe";
+                // The form, the covered patch and the unpacked folder are put back as after a run.
+                TempException = ex;
+                System.Windows.Forms.MessageBox.Show(TempException.ToString(), ".: b_SP_integrieren_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (System.IO.Directory.Exists(Temp_SP))
+                {
+                    System.IO.Directory.Delete(Temp_SP, true);
+                }
+                Restore_Patch();
+                Enabled = true;
             }
-            if (!(System.IO.File.Exists(TempProcess.StartInfo.FileName)))
-            {
-                TempProcess.StartInfo.FileName = FindFile(Temp_SP, "update.exe");
-            }
-            // Runs the update against the new disc folder, so the service pack is integrated into
-            // the copied setup files.
-            TempProcess.StartInfo.Arguments = string.Format("-S:\"{0}\"", P_new_cd);
-            TempProcess.Start();
-            TempProcess.WaitForExit();
-            System.IO.Directory.Delete(Temp_SP, true);
-            // The setup files have changed, so the Windows details and sizes are read again.
-            ReadWindowsInfo();
-            Restore_Patch();
-            calculate_win_lite(P_new_cd);
-            calculate_custom_size();
-            Enabled = true;
         }
         
         private void b_done_Click(object sender, System.EventArgs e)
@@ -578,10 +597,15 @@ namespace Creator
                     b_treiber_integrieren.Enabled = false;
                     // There are three cases. A folder outside the new disc is copied. A folder
                     // inside it, but not at its final place, is moved. A folder already at its
-                    // final place is reported as existing.
-                    if (string.Compare(P_new_cd, 0, FolderBrowserDialog1.SelectedPath, 0, P_new_cd.Length, true) != 0)
+                    // final place is reported as existing. The appended backslash keeps a sibling folder
+                    // such as "C:\new2" from counting as inside "C:\new". A failed copy takes the
+                    // driver off the list again.
+                    if (string.Compare(P_new_cd + "\\", 0, FolderBrowserDialog1.SelectedPath + "\\", 0, P_new_cd.Length + 1, true) != 0)
                     {
-                        new Kopieren(language).Xcopy(FolderBrowserDialog1.SelectedPath, P_treiber + "\\" + tB_treiber_name.Text);
+                        if (!new Kopieren(language).Xcopy(FolderBrowserDialog1.SelectedPath, P_treiber + "\\" + tB_treiber_name.Text))
+                        {
+                            lB_treiber.Items.Remove(tB_treiber_name.Text);
+                        }
                     }
                     else if (string.Compare(FolderBrowserDialog1.SelectedPath, P_treiber + "\\" + tB_treiber_name.Text) != 0)
                     {
@@ -758,6 +782,8 @@ namespace Creator
             {
                 TempException = ex;
                 System.Windows.Forms.MessageBox.Show(TempException.ToString(), ".: b_hotfix_remove_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                tP_hotfixes.Enabled = true;
+                this.Cursor = Cursors.Default;
             }
         }
         
@@ -922,9 +948,9 @@ namespace Creator
         {
             int P_selection_start;
             P_selection_start = tB_soft_name.SelectionStart;
-            // Characters that are not valid in a path are removed, because the name becomes a
-            // folder under Software.
-            tB_soft_name.Text = ClearFrom(tB_soft_name.Text, new string(System.IO.Path.InvalidPathChars));
+            // Characters that are not valid in a file name are removed, separators included,
+            // because the name becomes one folder under Software.
+            tB_soft_name.Text = ClearFrom(tB_soft_name.Text, new string(System.IO.Path.GetInvalidFileNameChars()));
             if (P_selection_start >= 0)
             {
                 tB_soft_name.SelectionStart = P_selection_start;

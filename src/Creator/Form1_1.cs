@@ -97,10 +97,14 @@ namespace Creator
 				while (f_dir.MoveNext())
 				{
 					tmp = f_dir.Current.ToString();
-					// Attributes are reset first because read-only entries cannot be deleted.
-					// Subfolders go before files, the folder itself is kept, and on failure
-					// earlier deletions stay done.
+					// Attributes are reset first, on the folder and everything below it, because
+					// read-only entries cannot be deleted. Subfolders go before files, the folder
+					// itself is kept, and on failure earlier deletions stay done.
 					File.SetAttributes(tmp, FileAttributes.Normal);
+					foreach (string eintrag in Directory.GetFileSystemEntries(tmp, "*", SearchOption.AllDirectories))
+					{
+						File.SetAttributes(eintrag, FileAttributes.Normal);
+					}
 					Directory.Delete(tmp, true);
 				}
 
@@ -417,7 +421,8 @@ namespace Creator
 				for(n = 0; n < sa.Length; n = n + 1)
 				{
 					tmp = dir + sa[n];
-					if(Directory.Exists(tmp) == false)
+					// An empty piece would name the disc root itself.
+					if(sa[n].Length == 0 || Directory.Exists(tmp) == false)
 					{
 						continue;
 					}
@@ -705,6 +710,7 @@ namespace Creator
 			{
 				MessageBox.Show(e.ToString(),".: ReadWindowsInfo :.",MessageBoxButtons.OK, MessageBoxIcon.Error);
 				Enabled = true;
+				Cursor = Cursors.Default ;
 				
 				tP_quell_cd.Enabled = true;
 
@@ -918,12 +924,13 @@ namespace Creator
 			string tmp ;
 			tmp = null;
 			tmp = l.Get("[Strings]", n);
-			// Escapes are replaced in this order, so "\\" is reduced before "\n" becomes a line
-			// break.
+			// "\\" is parked as "\0" until the other escapes are replaced, so its backslash
+			// starts no "\n" or "\r".
+			tmp = tmp.Replace("\\\\", "\0");
 			tmp = tmp.Replace("\\\"", "\"");
-			tmp = tmp.Replace("\\\\", "\\");
 			tmp = tmp.Replace("\\n", "\n");
 			tmp = tmp.Replace("\\r", "\r");
+			tmp = tmp.Replace("\0", "\\");
 			return tmp;
 		}
 

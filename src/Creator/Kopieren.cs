@@ -152,7 +152,17 @@ namespace Creator
 
 			this.Show();
 			
-			calculate_size( df );
+			// A missing or unreadable source ends the copy here, as a failed copy does.
+			try
+			{
+				calculate_size( df );
+			}
+			catch (Exception ERRORMESSAGE)
+			{
+				MessageBox.Show(ERRORMESSAGE.ToString(), ".: Xcopy :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				this.Close();
+				return false;
+			}
 
 			this.Update();
 			
@@ -189,7 +199,16 @@ namespace Creator
 			this.Text = this.lang.Get( "[kopieren]", "remove_write_protect" );
 
 			this.Show();
-			calculate_size( df );
+			try
+			{
+				calculate_size( df );
+			}
+			catch (Exception ERRORMESSAGE)
+			{
+				MessageBox.Show(ERRORMESSAGE.ToString(), ".: SetAttrebutes :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				this.Close();
+				return false;
+			}
 			if(!setAttr( df ))
 			{
 				this.Close();
@@ -298,7 +317,11 @@ namespace Creator
 					TO = d.FullName;
 
 					TO = TO.Replace( FROM, to.FullName);
-					this.copy( d, new System.IO.DirectoryInfo(TO));
+					// A failure below fails this copy too.
+					if(!this.copy( d, new System.IO.DirectoryInfo(TO)))
+					{
+						return false;
+					}
 				}
 				return true;
 
@@ -347,7 +370,10 @@ namespace Creator
 				{
 					d = (System.IO.DirectoryInfo) ie.Current;					
 
-					this.setAttr( d );
+					if(!this.setAttr( d ))
+					{
+						return false;
+					}
 				}
 
 				return true;

@@ -194,7 +194,7 @@ namespace Creator
 								if( name.Length==0) // wenn kein Name gefunden wird continue an den nächsten Wert
 									continue;
 
-								if( name.StartsWith("\"") == true && name.EndsWith("\"") == true )
+								if( name.Length > 1 && name.StartsWith("\"") == true && name.EndsWith("\"") == true )
 								{	name_quotas = true;
 									name = name.Substring(1, name.Length-2 );	
 								}
@@ -205,7 +205,7 @@ namespace Creator
 							{
 								wert = ie.Current.ToString();
 								wert = wert.Trim();
-								if( wert.StartsWith("\"") == true && wert.EndsWith("\"") == true )
+								if( wert.Length > 1 && wert.StartsWith("\"") == true && wert.EndsWith("\"") == true )
 								{	wert_quotas = true;
 									wert = wert.Substring(1, wert.Length-2 );
 								}
@@ -230,6 +230,7 @@ namespace Creator
 			catch (Exception ERRORMESSAGE2)
 			{
 				ERRORMESSAGE = ERRORMESSAGE2;
+				if( sr != null ) sr.Close();
 				MessageBox.Show(ERRORMESSAGE.ToString(), ".: read_file :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}	

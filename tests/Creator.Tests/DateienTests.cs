@@ -199,6 +199,15 @@ namespace Creator.Tests
 				u.Klick("b_treiber_entfernen");
 				Assert.False(Directory.Exists(Path.Combine(u.Quelle, "$OEM$", "$1", "Drivers", "nic")));
 				Assert.DoesNotContain("OemPnPDriversPath", u.Lies("I386/winnt.sif"));
+
+				// A folder beside the disc whose name begins with the disc's is copied, not moved.
+				u.F.P_last_drive_dir = Path.Combine(u.Ordner, "cd2", "lan");
+				u.Datei("../cd2/lan/LAN.INF", "");
+				u.Feld<TextBox>("tB_treiber_name").Text = "lan";
+				u.Antworten(() => u.Klick("b_treiber_integrieren"), Umgebung.Ok);
+				Assert.True(File.Exists(Path.Combine(u.F.P_last_drive_dir, "LAN.INF")));
+				Assert.True(File.Exists(Path.Combine(u.Quelle, "$OEM$", "$1", "Drivers", "lan", "LAN.INF")));
+				Assert.Contains("OemPnPDriversPath=\"Drivers\\lan\"", u.Lies("I386/winnt.sif"));
 			}
 		}
 
@@ -272,7 +281,7 @@ namespace Creator.Tests
 		}
 
 		[Fact]
-		public void Massenspeichertreiber_entfernen()
+		public void Massenspeichertreiber_entfernen_und_hinzufuegen()
 		{
 			using (var u = new Umgebung())
 			{
@@ -295,6 +304,22 @@ namespace Creator.Tests
 				Assert.False(File.Exists(Path.Combine(u.Cpu, "raid.sys")));
 				Assert.False(Directory.Exists(Path.Combine(u.Quelle, "$OEM$", "$1", "Drivers", "raid")));
 				Assert.Empty(lB.Items);
+
+				// Through its dialogs; the key before the chosen driver gives no name and is not listed.
+				string oem = Path.Combine(u.Ordner, "oem");
+				Directory.CreateDirectory(oem);
+				File.WriteAllText(Path.Combine(oem, "b.sys"), "b");
+				File.WriteAllText(Path.Combine(oem, "txtsetup.oem"), "[Disks]\r\nd1 = \"Disk\",\\disk1,\\\r\n[scsi]\r\nleer = \"\"\r\na = \"Treiber A\"\r\nb = \"Treiber B\"\r\n"
+					+ "[Files.scsi.a]\r\ndriver = d1, a.sys, a\r\n[HardwareIds.scsi.a]\r\nid = \"PCI\\VEN_A\", \"adrv\"\r\n"
+					+ "[Files.scsi.b]\r\ndriver = d1, b.sys, b\r\n[HardwareIds.scsi.b]\r\nid = \"PCI\\VEN_B\", \"bdrv\"\r\n");
+				u.Antworten(() => u.Klick("b_treiber_hdd_add"), Umgebung.Oeffne(oem + "\\txtsetup.oem"), f => { ((raid) f).lB_treiber.SelectedIndex = 1; Umgebung.Ok(f); });
+				sif.clear();
+				sif.read_file(Path.Combine(u.Cpu, "txtsetup.sif"), false);
+				Assert.Equal("other;bdrv", sif.Get("[SCSI]"));
+				Assert.Equal("Treiber B", sif.Get("[SCSI]", "bdrv"));
+				Assert.Equal("b", File.ReadAllText(Path.Combine(u.Cpu, "b.sys")));
+				Assert.Equal(new object[] { "bdrv" }, lB.Items.Cast<object>().ToArray());
+				Assert.Empty(u.Meldungen);
 			}
 		}
 	}

@@ -58,6 +58,14 @@ namespace Creator.Tests
 				u.Datei("VALUEADD/a.bin", new string('x', 1024 * 1024));
 				u.Datei("EIGEN/b.txt", "b");
 				u.Datei("I386/LANG/c.txt", "c");
+				u.Lesen();
+				Directory.Move(u.Quelle, u.Quelle + "_weg");
+				u.Antworten(() => u.Klick("b_quelle_direkt_bearbeiten"));
+				Assert.Equal(new[] { ".: SetAttrebutes :." }, u.Meldungen);
+				Assert.False(u.Feld<TabPage>("tP_done").Enabled);
+				Directory.Move(u.Quelle + "_weg", u.Quelle);
+				string os = "[Windows XP Professional]";
+				u.F.win_cfg.Add(os, "DirToRemove", u.F.win_cfg.Get(os, "DirToRemove") + ";", true);
 				u.Bearbeiten();
 				Assert.True(u.Feld<TabPage>("tP_done").Enabled);
 				Assert.True(Directory.Exists(Path.Combine(u.Cpu, "hotfixes")));
@@ -91,6 +99,28 @@ namespace Creator.Tests
 				Assert.Equal("x", File.ReadAllText(Path.Combine(ziel, "Software", "Programm1", "x.txt")));
 				Assert.Equal("y", File.ReadAllText(Path.Combine(ziel, "Software", "Programm1", "A", "y.txt")));
 				Assert.Equal("z", File.ReadAllText(Path.Combine(ziel, "Software", "Werkzeug", "z.txt")));
+
+				// A subfolder that can't be copied (a file holds its name) fails the whole copy.
+				Directory.CreateDirectory(Path.Combine(ziel, "Teil"));
+				File.WriteAllText(Path.Combine(ziel, "Teil", "A"), "");
+				u.Antworten(() => Assert.False(new Kopieren(u.F.language).Xcopy(Path.Combine(u.Quelle, "Software", "Programm1"), Path.Combine(ziel, "Teil"))));
+				Assert.Equal(new[] { ".: Xcopy :." }, u.Meldungen);
+
+				// The disc is gone while the first target is copied; the next target gets its files.
+				string ziel1 = Path.Combine(u.Ordner, "ziel1"), ziel2 = Path.Combine(u.Ordner, "ziel2");
+				Directory.CreateDirectory(ziel1);
+				Directory.CreateDirectory(ziel2);
+				Directory.Move(u.Quelle, u.Quelle + "_weg");
+				u.Feld<Label>("l_ziel").Text = ziel1;
+				u.Antworten(() => u.Klick("b_ziel"), Umgebung.Ok);
+				Assert.Equal(new[] { ".: Xcopy :.", ".: Xcopy :." }, u.Meldungen);
+				Assert.False(u.Feld<TabPage>("tP_done").Enabled);
+				Directory.Move(u.Quelle + "_weg", u.Quelle);
+				u.Feld<Label>("l_ziel").Text = ziel2;
+				u.Antworten(() => { u.Klick("b_ziel"); u.Klick("b_done"); }, Umgebung.Ok);
+				Assert.Equal(2, u.Meldungen.Count);
+				Assert.Contains("UnattendedInstall", File.ReadAllText(Path.Combine(ziel2, "I386", "winnt.sif")));
+				Assert.Equal("y", File.ReadAllText(Path.Combine(ziel2, "Software", "Programm1", "A", "y.txt")));
 			}
 		}
 

@@ -155,6 +155,13 @@ namespace Creator.Tests
 				u.Datei("settings.txt", "[Patch]\r\nI386\\NOTEPAD.EXE\r\n");
 				u.Bearbeiten();
 				u.Klick("b_done");
+				// One that doesn't start: the error is shown, the patch and the form are put back.
+				u.Feld<Label>("l_SP").Text = u.Datei("../kein.exe", "kein Programm");
+				u.Antworten(() => u.Klick("b_SP_integrieren"));
+				Assert.Equal(new[] { ".: b_SP_integrieren_Click :." }, u.Meldungen);
+				Assert.True(u.F.Enabled);
+				Assert.Equal("neu", u.Lies("I386/NOTEPAD.EXE"));
+				Assert.False(Directory.Exists(Path.Combine(u.Ordner, "tmp")));
 				u.Feld<Label>("l_SP").Text = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServicePack.exe");
 				u.Klick("b_SP_integrieren");
 				Assert.Equal("2", u.Feld<Label>("l_windows_sp").Text);

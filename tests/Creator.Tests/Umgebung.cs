@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -118,6 +120,61 @@ namespace Creator.Tests
 			F.Dispose();
 			Starten();
 			Lesen();
+		}
+
+		/// <summary>Captions of the message boxes that Antworten closed.</summary>
+		public readonly List<string> Meldungen = new List<string>();
+
+		/// <summary>
+		/// Runs the action and answers the modal windows that it opens, in turn, as a user does: a
+		/// message box with its first button (its caption goes to Meldungen), any other window with
+		/// the next answer, or Cancel once none is left.
+		/// </summary>
+		public void Antworten(Action aktion, params Action<Form>[] antworten)
+		{
+			int n = 0;
+			var beantwortet = new HashSet<Form>();
+			var t = new Timer { Interval = 50 };
+			t.Tick += (s, e) =>
+			{
+				Form f = Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Modal);
+				if (f == null || !f.Visible || !beantwortet.Add(f)) return;
+				if (f.GetType().Name == "MessageBoxForm")
+				{
+					Meldungen.Add(f.Text);
+					f.BeginInvoke((Action) (() => f.Controls.OfType<Button>().First().PerformClick()));
+				}
+				else
+				{
+					Action<Form> a = n < antworten.Length ? antworten[n++] : (o => o.DialogResult = DialogResult.Cancel);
+					f.BeginInvoke((Action) (() => a(f)));
+				}
+			};
+			t.Start();
+			try { aktion(); } finally { t.Dispose(); }
+		}
+
+		/// <summary>Answers a folder dialog, or a dialog whose choice is made, with OK.</summary>
+		public static void Ok(Form f)
+		{
+			f.DialogResult = DialogResult.OK;
+		}
+
+		/// <summary>
+		/// Types a path (its file after a backslash) into a file dialog and opens it; its folder
+		/// first, since the folder that the dialog starts in may be gone.
+		/// </summary>
+		public static Action<Form> Oeffne(string pfad)
+		{
+			return f =>
+			{
+				ComboBox name = f.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox));
+				Button oeffnen = f.Controls.OfType<Button>().First(b => b.Text == "Open");
+				name.Text = pfad.Substring(0, pfad.LastIndexOf('\\'));
+				oeffnen.PerformClick();
+				name.Text = pfad;
+				oeffnen.PerformClick();
+			};
 		}
 
 		public string Lies(string rel)
