@@ -101,10 +101,7 @@ namespace Creator
 					// read-only entries cannot be deleted. Subfolders go before files, the folder
 					// itself is kept, and on failure earlier deletions stay done.
 					File.SetAttributes(tmp, FileAttributes.Normal);
-					foreach (string eintrag in Directory.GetFileSystemEntries(tmp, "*", SearchOption.AllDirectories))
-					{
-						File.SetAttributes(eintrag, FileAttributes.Normal);
-					}
+					new Kopieren(language).SetAttrebutes(tmp);
 					Directory.Delete(tmp, true);
 				}
 
