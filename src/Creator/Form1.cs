@@ -15,7 +15,6 @@ namespace Creator {
 			string sn;
 			string p = null;
 
-			sn = null;
 			i = lB_soft.SelectedIndex;
 			lB_soft_steps.Items.Clear();
 			tB_soft_step.Text = "";
@@ -91,10 +90,6 @@ namespace Creator {
 			int n;
 			string sn, sn1;
 			object o = null;
-
-			sn = null;
-			sn1 = null;
-			p = null;
 			string s = null;
 
 			p = lB_soft.Items[lB_soft.SelectedIndex].ToString();
@@ -151,9 +146,6 @@ namespace Creator {
 			string n, o;
 			string s = null;
 
-			o = null;
-			n = null;
-			s = null;
 			n = GetLocalisedString(language, "win_components_on");
 			o = GetLocalisedString(language, "win_components_off");
 			if (lV_components.SelectedIndices.Count != 0)
@@ -219,7 +211,6 @@ namespace Creator {
 			string s;
 			OpenFileDialog f = null;
 			
-			s = null;
 			IEnumerator enumerator = null;
 			string item = null;
 			f = new OpenFileDialog();
@@ -359,7 +350,6 @@ namespace Creator {
 		{
 			string s = null;
 			int i;
-			Exception ex = null;
 
 			try 
 			{
@@ -388,9 +378,8 @@ namespace Creator {
 					b_done_Click(b_done, null);
 				}
 			} 
-			catch (Exception ex1) 
+			catch (Exception ex) 
 			{
-				ex = ex1;
 				MessageBox.Show(ex.ToString(), ".: b_patch_remove_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
@@ -421,7 +410,7 @@ namespace Creator {
 			char[] semikolon, komma;
 			WinNT_sif win_nt;
 			string driver, driver_name;
-			char[] punkt;
+			char[] anfuehrungszeichen;
 			string driver_file, instDrv;
 			object[] row;
 			string[] txt;
@@ -432,23 +421,14 @@ namespace Creator {
 			string ordner;
 			string hw_id, drv_id;
 
-			semikolon = null;
-			punkt = null;
-			komma = null;
-			ordner = null;
-			hw_id = null;
 			drv_id = null;
-			Exception ex1;
-
 			driver_file = null;
 
 			try 
 			{
-				// punkt holds a comma and komma a double quote, whatever the names say; every
-				// split below is on commas and every trim strips quotes.
 				semikolon = ";".ToCharArray();
-				punkt = ",".ToCharArray();
-				komma = "\"".ToCharArray();
+				komma = ",".ToCharArray();
+				anfuehrungszeichen = "\"".ToCharArray();
 				f = new OpenFileDialog();
 				ordner = win_cfg.Get("[" + l_windows_OS.Text + "]", "SourceDisksFiles");
 				driver = "1,,,,,,4_,4,1,,,1,4";
@@ -479,7 +459,7 @@ namespace Creator {
 						while (enumerator.MoveNext()) 
 						{
 							driver_sec = enumerator.Current.ToString();
-							driver_sec = win_nt.Get("[scsi]", driver_sec).Split(punkt)[0].ToString().Trim(komma);
+							driver_sec = win_nt.Get("[scsi]", driver_sec).Split(komma)[0].Trim(anfuehrungszeichen);
 							if (driver_sec.Length != 0) 
 							{
 								r.lB_treiber.Items.Add(driver_sec);
@@ -490,18 +470,18 @@ namespace Creator {
 						{
 							// schluessel holds the [scsi] keys of the listed names, in the dialog's order.
 							driver_sec = schluessel[r.lB_treiber.SelectedIndex].ToString();
-							driver_name = win_nt.Get("[scsi]", driver_sec).Split(punkt)[0].ToString().Trim(komma);
+							driver_name = win_nt.Get("[scsi]", driver_sec).Split(komma)[0].Trim(anfuehrungszeichen);
 							enumerator = win_nt.GetMore("[Files.scsi." + driver_sec + "]", "driver").GetEnumerator();
 							while (enumerator.MoveNext())
 							{
-								txt = enumerator.Current.ToString().Split(punkt);
+								txt = enumerator.Current.ToString().Split(komma);
 								// Each driver line reads as disk key, file name, hardware-id
 								// section; the disk key is then replaced by the third field of its
 								// [Disks] entry, the subfolder under source_dir.
-								driver_file = txt[0].ToString().Trim().Trim(komma);
-								instDrv = txt[1].ToString().Trim().Trim(komma);
-								id_sec = txt[2].ToString().Trim().Trim(komma);
-								driver_file = win_nt.Get("[Disks]", driver_file).Split(punkt)[2].ToString().Trim().Trim(komma);
+								driver_file = txt[0].Trim().Trim(anfuehrungszeichen);
+								instDrv = txt[1].Trim().Trim(anfuehrungszeichen);
+								id_sec = txt[2].Trim().Trim(anfuehrungszeichen);
+								driver_file = win_nt.Get("[Disks]", driver_file).Split(komma)[2].Trim().Trim(anfuehrungszeichen);
 								m.Add(ordner, instDrv, false, driver, false, true);
 								File.Copy(source_dir + driver_file + "\\" + instDrv, P_cpu_dir + "\\" + instDrv, true);
 								row = win_nt.GetMore("[HardwareIds.scsi." + id_sec + "]", "id");
@@ -514,9 +494,9 @@ namespace Creator {
 								IEnumerator enumerator1 = row.GetEnumerator();
 								while (enumerator1.MoveNext()) 
 								{
-									txt1 = enumerator1.Current.ToString().Split(punkt);
-									hw_id = txt1[0].ToString().Trim().Trim(komma);
-									drv_id = txt1[1].ToString().Trim().Trim(komma);
+									txt1 = enumerator1.Current.ToString().Split(komma);
+									hw_id = txt1[0].Trim().Trim(anfuehrungszeichen);
+									drv_id = txt1[1].Trim().Trim(anfuehrungszeichen);
 									m.Add("[HardwareIdsDatabase]", hw_id, false, drv_id, true, true);
 									m.Add("[SCSI.Load]", drv_id, false, instDrv + ",4", false, true);
 									m.Add("[SCSI]", drv_id, false, driver_name, true, true);
@@ -549,9 +529,8 @@ namespace Creator {
 					this.Enabled = true;
 				}
 			}
-			catch (Exception ex11)
+			catch (Exception ex1)
 			{
-				ex1 = ex11;
 				MessageBox.Show(ex1.ToString(), ".: b_treiber_hdd_add_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				this.Enabled = true;
 			}
@@ -560,29 +539,14 @@ namespace Creator {
 		private void b_treiber_hdd_delete_Click(object sender, System.EventArgs e)
 		{
 			WinNT_sif w;
-			string ordner, driver_file, driver_id, dir, file;
+			string ordner, driver_id, dir, file;
 			IEnumerator enumerator;
-			char[] semicolon, punkt;
-			char[] komma = null;
-
-			ordner = null;
-			punkt = null;
-			punkt = null;
-			driver_id = null;
-			driver_file = null;
-			w = null;
-			string txt1 = null;
-			file = null;
-			enumerator = null;
+			char[] semicolon, komma, anfuehrungszeichen;
 			string driver_sec = null;
-			dir = null;
-			semicolon = null;
-			punkt = null;
-			komma = null;
 
 			semicolon = ";".ToCharArray();
-			punkt = ",".ToCharArray();
-			komma = "\"".ToCharArray();
+			komma = ",".ToCharArray();
+			anfuehrungszeichen = "\"".ToCharArray();
 			ordner = win_cfg.Get("[" + l_windows_OS.Text + "]", "SourceDisksFiles");
 			ordner = "[SourceDisksFiles." + ordner + "]";
 			// The delete button is enabled only while an item is selected, so SelectedItem is set
@@ -590,12 +554,11 @@ namespace Creator {
 			driver_id = lB_treiber_hdd.SelectedItem.ToString();
 			w = new WinNT_sif(Encoding.Default);
 			w.read_file(P_cpu_dir + "\\txtsetup.sif", false);
-			txt1 = w.Get("[SCSI]", driver_id);
-			file = w.Get("[SCSI.Load]", driver_id).Split(punkt)[0].ToString().Trim().Trim(komma);
+			file = w.Get("[SCSI.Load]", driver_id).Split(komma)[0].Trim().Trim(anfuehrungszeichen);
 			enumerator = w.Get("[HardwareIdsDatabase]").Split(semicolon).GetEnumerator();
 			while (enumerator.MoveNext()) 
 			{
-				driver_sec = enumerator.Current.ToString().Trim().Trim(komma);
+				driver_sec = enumerator.Current.ToString().Trim().Trim(anfuehrungszeichen);
 				// Remove every hardware id that maps to this driver id, compared
 				// case-insensitively.
 				if (string.Compare(driver_id, w.Get("[HardwareIdsDatabase]", driver_sec), true) == 0) 
@@ -623,12 +586,7 @@ namespace Creator {
 
 		private void b_about_help_Click(object sender, System.EventArgs e)
 		{
-			Point p;
-
-			p = new Point();
-			p.X = 0;
-			p.Y = 0;
-			cM_help.Show(b_about_help, p);
+			cM_help.Show(b_about_help, new Point(0, 0));
 		}
 
 		private void cM_help_Popup(object sender, System.EventArgs e)
@@ -685,11 +643,8 @@ namespace Creator {
 		{
 			string d;
 			IEnumerator enumerator = null;
-			Exception ex = null;
 			ListViewItem item = null;
 
-			d = null;
-			ex = null;
 			try 
 			{
 				enumerator = lV_done_lite_dir_remove.CheckedItems.GetEnumerator();
@@ -708,9 +663,8 @@ namespace Creator {
 				// arguments.
 				lV_done_lite_dir_remove_MouseUp(null, null);
 			} 
-			catch (Exception e11)
+			catch (Exception ex)
 			{
-				ex = e11;
 				MessageBox.Show(ex.ToString(), ".: b_done_lite_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
