@@ -21,7 +21,6 @@ namespace Creator
 		public string get_directories_with_inf(string path)
 		{
 			string tmp = null;
-			tmp=null;
 
 			if(Directory.GetFiles(path, "*.INF").Length != 0)
 			{
@@ -57,8 +56,7 @@ namespace Creator
 					Module.exit(0);
 				}
 			}
-			string return_value = in_path + "\\" + f_name;
-			return return_value;
+			return in_path + "\\" + f_name;
 		}
 
 		public void Start_exe(Process p, string Arguments)
@@ -87,9 +85,6 @@ namespace Creator
 		{
 			string tmp;
 			IEnumerator f_dir, f_files;
-			tmp = null;
-			f_dir = null;
-			f_files = null;
 
 			try
 			{
@@ -127,14 +122,9 @@ namespace Creator
 		public void Cover_Patch()
 		{
 			string dirtmp, fileorgina, filepath, svcpack_inf_file;
-			svcpack_inf_file=null;
 			IEnumerator myEnumerator;
 			char[] c_a = null;
 			c_a = ";".ToCharArray();
-			myEnumerator=null;
-			filepath=null;
-			fileorgina=null;
-			dirtmp=null;
 
 			svcpack_inf_file = P_svcpack_inf;
 			// [Patch] holds file paths relative to P_new_cd, separated by ';'. Empty pieces, such
@@ -192,11 +182,6 @@ namespace Creator
 			IEnumerator myEnumerator;
 			char[] c_a = null;
 			c_a = ";".ToCharArray();
-			myEnumerator=null;
-			svcpack_inf_file=null;
-			filepath=null;
-			fileorgina=null;
-			dirtmp=null;
 
 			myEnumerator = cd_settings.Get("[Patch]").Split(c_a).GetEnumerator();
 			svcpack_inf_file = P_svcpack_inf;
@@ -253,8 +238,6 @@ namespace Creator
 			// Read the file as one string.
 			StreamReader myReader;
 			string enthalt;
-			myReader = null;
-			enthalt=null;
 
 			myReader = new StreamReader(f, enc);
 			enthalt = myReader.ReadToEnd();
@@ -266,11 +249,6 @@ namespace Creator
 		{
 			string oem_reg, oem_system32, support_cab, windir_reg;
 			Process p;
-			oem_reg=null;
-			oem_system32=null;
-			support_cab=null;
-			windir_reg=null;
-			p=null;
             
 			oem_reg = P_oem + "\\$$\\system32\\reg.exe";
 			oem_system32 = P_oem + "\\$$\\system32";
@@ -349,7 +327,6 @@ namespace Creator
 			long tmp ;
 			DirectoryInfo subdir ;
 
-			subdir = null;;
 			tmp = 0;
         
 			FileInfo files = null;
@@ -380,10 +357,6 @@ namespace Creator
 			IEnumerator myEnumerator;
 			string s;
 			char[] c_a = null;
-			sa = null;
-			s=null;
-			tmp=null;
-			myEnumerator=null;
 
 			try
 			{
@@ -401,8 +374,6 @@ namespace Creator
 				p = false;
 				t_n = 0;
 				dir_lenght = dir.Length;
-    
-				sa = null;
 
 				s = "#,##0.00"; //formatierung -> Anzahl der Nachkommastellen
     
@@ -506,8 +477,7 @@ namespace Creator
 
 			while (pos < pos_end)
 			{
-				ushort s = str[pos];
-				if (invalid.IndexOf((char) s) >= 0)
+				if (invalid.IndexOf(str[pos]) >= 0)
 				{//ungltiges Zeichen gefunden 
 					// pos is not advanced after a removal, because the next character has moved
 					// into pos. Example: ClearFrom("a--b", "-") gives "ab".
@@ -531,10 +501,9 @@ namespace Creator
 
 			while (pos < pos_end)
 			{
-				ushort s = str[pos];
 				// Only characters found in valid are kept, e.g. CheckFor("Active code page: 850",
 				// "1234567890") gives "850".
-				if (valid.IndexOf((char) s) < 0)
+				if (valid.IndexOf(str[pos]) < 0)
 				{//ungltiges Zeichen gefunden 
 					str = str.Remove(pos, 1);
 					pos_end = str.Length;
@@ -553,10 +522,6 @@ namespace Creator
 			string prodspec_ini, dosnet_dir;
 			WinNT_sif prodspec_sif;
 			byte tmp;
-			prodspec_ini=null;
-			dosnet_dir =null;
-			prodspec_sif=null;
-			dosnet_dir=null;
 
 			try
 			{
@@ -604,9 +569,6 @@ namespace Creator
 		{
 			string prodspec_ini, dosnet_dir, winnt_sif_dir;
 			byte tmp;
-			prodspec_ini=null;
-			dosnet_dir =null;
-			winnt_sif_dir=null;
 
 			try
 			{
@@ -721,27 +683,16 @@ namespace Creator
 		public void CheckWinCFG()
 		{
 			string l;
-			string labelname, prodspec_ini, siffile;
+			string labelname, prodspec_ini;
 			wincfg wincfg_formu;
-			labelname=null;
-			wincfg_formu=null;
 			string str_tmp;
 			Process p;
 			IEnumerator myEnumerator;
 			StreamReader f;
 			string s;
 			char[] c_a = null;
-			l = null;
-			prodspec_ini = null;
-			siffile = null;
-			s=null;
-			str_tmp=null;
-			myEnumerator=null;
-			f=null;
-			p=null;
 			WinNT_sif oldsif;
 			string clgrp;
-			clgrp=null;
 			c_a = "*".ToCharArray();
 
 			s = "[" + l_windows_OS.Text + "]";
@@ -874,13 +825,7 @@ namespace Creator
 			IEnumerator myEnumerator;
 			string cddir, hddir;
 			Kopieren copy;
-			char[] c_a = null;
-			copy=null;
-			myEnumerator=null;
-			hddir=null;
-			cddir=null;
 
-			c_a = ";".ToCharArray();
 			myEnumerator = lB_soft.Items.GetEnumerator();
 
 			while(myEnumerator.MoveNext())
@@ -919,7 +864,6 @@ namespace Creator
 		public string GetLocalisedString(WinNT_sif l, string n)
 		{
 			string tmp ;
-			tmp = null;
 			tmp = l.Get("[Strings]", n);
 			// "\\" is parked as "\0" until the other escapes are replaced, so its backslash
 			// starts no "\n" or "\r".
@@ -936,8 +880,6 @@ namespace Creator
 			IEnumerator myEnumerator;
 			string l ;
 			int n ;
-			l = null;
-			myEnumerator=null;
 			n=0;
 
 			myEnumerator = Directory.GetFiles("lang").GetEnumerator();
