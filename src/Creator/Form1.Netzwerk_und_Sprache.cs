@@ -64,8 +64,6 @@ namespace Creator
             string Liste = null;
             IEnumerator LID = null;
             char[] splitter = null;
-            Liste = null;
-            LID = null;
             splitter = ";".ToCharArray();
             // Entries are separated by semicolons; an empty entry still gets a lookup and a delete
             // of the section its value names.
@@ -91,22 +89,17 @@ namespace Creator
         {
             string Liste = null;
             string AdapterSections = null;
-            IEnumerator LID = null;
             IEnumerator ASID = null;
+            IEnumerator LID = null;
             char[] splitter = null;
             char[] splitter2 = null;
-            splitter = null;
-            Liste = null;
-            ASID = null;
-            AdapterSections = null;
-            LID = null;
             splitter = ";".ToCharArray();
             splitter2 = ",".ToCharArray();
             Liste = winsif.Get("[NetProtocols]");
-            ASID = (Liste.Split(splitter)).GetEnumerator();
-            while (ASID.MoveNext())
+            LID = (Liste.Split(splitter)).GetEnumerator();
+            while (LID.MoveNext())
             {
-                Liste = ASID.Current.ToString();
+                Liste = LID.Current.ToString();
                 // Skips the empty pieces that Split yields for leading, trailing or doubled
                 // semicolons.
                 if (Liste.Length == 0)
@@ -114,10 +107,10 @@ namespace Creator
                 Liste = winsif.Get("[NetProtocols]", Liste);
                 Liste = string.Format("[{0}]", Liste);
                 AdapterSections = winsif.Get(Liste, "AdapterSections");
-                LID = AdapterSections.Split(splitter2).GetEnumerator();
-                while (LID.MoveNext())
+                ASID = AdapterSections.Split(splitter2).GetEnumerator();
+                while (ASID.MoveNext())
                 {
-                    AdapterSections = LID.Current.ToString();
+                    AdapterSections = ASID.Current.ToString();
                     if (AdapterSections.Length == 0)
                         continue;
                     AdapterSections = string.Format("[{0}]", AdapterSections);
@@ -148,10 +141,6 @@ namespace Creator
             IEnumerator creditse = null;
             char[] splitter = null;
             char[] splitter2 = null;
-            splitter2 = null;
-            t = null;
-            creditse = null;
-            credits = null;
 
             Lang = cB_sprache.Items[cB_sprache.SelectedIndex].ToString();
 
