@@ -187,10 +187,10 @@ namespace Creator
         {
             TextBox TempTextBox;
             TempTextBox = ((TextBox)sender);
-            int P_selection_start;
+            int selection_start;
             // Setting Text moves the caret, so its position is saved first and restored
             // afterwards.
-            P_selection_start = TempTextBox.SelectionStart;
+            selection_start = TempTextBox.SelectionStart;
             // Quotes are removed from every box that uses this handler.
             TempTextBox.Text = ClearFrom(TempTextBox.Text, "\"");
             if (ReferenceEquals(TempTextBox, tB_treiber_name))
@@ -218,9 +218,9 @@ namespace Creator
                     b_add_user.Enabled = false;
                 }
             }
-            if (P_selection_start >= 0)
+            if (selection_start >= 0)
             {
-                TempTextBox.SelectionStart = P_selection_start;
+                TempTextBox.SelectionStart = selection_start;
             }
             if (ReferenceEquals(TempTextBox, tB_done_split))
             {
@@ -232,17 +232,17 @@ namespace Creator
         {
             TextBox TempTextBox;
             TempTextBox = ((TextBox)sender);
-            int P_selection_start;
-            P_selection_start = TempTextBox.SelectionStart;
+            int selection_start;
+            selection_start = TempTextBox.SelectionStart;
             // Input is upper-cased before filtering, so lower-case letters are kept rather than
             // dropped.
             TempTextBox.Text = TempTextBox.Text.ToUpper();
             TempTextBox.Text = CheckFor(TempTextBox.Text, "QWERTZUIOPASDFGHJKLYXCVBNM1234567890");
             // A part of the product key that is not full keeps the caret. A full part hands focus
             // to the next part, and the fifth part hands it to the monitor size box.
-            if (TempTextBox.Text.Length < TempTextBox.MaxLength && P_selection_start != -1)
+            if (TempTextBox.Text.Length < TempTextBox.MaxLength && selection_start != -1)
             {
-                TempTextBox.SelectionStart = P_selection_start;
+                TempTextBox.SelectionStart = selection_start;
             }
             else if (ReferenceEquals(TempTextBox, tB_product_key_1))
             {
@@ -270,16 +270,16 @@ namespace Creator
         {
             TextBox TempTextBox;
             TempTextBox = ((TextBox)sender);
-            int P_selection_start;
-            P_selection_start = TempTextBox.SelectionStart;
+            int selection_start;
+            selection_start = TempTextBox.SelectionStart;
             TempTextBox.Text = CheckFor(TempTextBox.Text, "1234567890");
             // Boxes filled to MaxLength pass focus on, from width to height and from height to
             // colour depth.
-            if (P_selection_start != -1)
+            if (selection_start != -1)
             {
                 if (TempTextBox.Text.Length < TempTextBox.MaxLength)
                 {
-                    TempTextBox.SelectionStart = P_selection_start;
+                    TempTextBox.SelectionStart = selection_start;
                 }
                 else if (ReferenceEquals(TempTextBox, tB_monitor_size_x))
                 {
@@ -296,16 +296,16 @@ namespace Creator
         {
             TextBox TempTextBox;
             TempTextBox = ((TextBox)sender);
-            int P_selection_start;
-            P_selection_start = TempTextBox.SelectionStart;
+            int selection_start;
+            selection_start = TempTextBox.SelectionStart;
             TempTextBox.Text = TempTextBox.Text.ToUpper();
             // Spaces become underscores before filtering, so "my pc" becomes "MY_PC" rather than
             // "MYPC".
             TempTextBox.Text = TempTextBox.Text.Replace(" ", "_");
             TempTextBox.Text = CheckFor(TempTextBox.Text, "QWERTZUIOPASDFGHJKLYXCVBNM_-.1234567890");
-            if (P_selection_start >= 0)
+            if (selection_start >= 0)
             {
-                TempTextBox.SelectionStart = P_selection_start;
+                TempTextBox.SelectionStart = selection_start;
             }
         }
         
@@ -314,24 +314,19 @@ namespace Creator
             string Temp_user_name;
             string Temp_user_groups;
             localgroup FindGroups;
-            string P_local_win_groups;
-            string P_user_pass;
+            string local_win_groups;
+            string user_pass;
             IEnumerator TempEnumerator;
             char[] TempChars = null;
-            int P_user_number;
+            int user_number;
             
-            TempEnumerator = null;
-            Temp_user_name = null;
-            P_user_pass = null;
-            Temp_user_groups = null;
-            string String;
-            P_user_number = 0;
+            string name;
             TempChars = ";".ToCharArray();
             // user.Get() returns the known user names separated by semicolons.
             TempEnumerator = user.Get().Split(TempChars).GetEnumerator();
             Temp_user_name = tB_user_name.Text.Trim(null);
-            P_user_pass = tB_user_pass.Text.Trim(null);
-            Temp_user_groups = l_user_localgroup.Text.ToString();
+            user_pass = tB_user_pass.Text.Trim(null);
+            Temp_user_groups = l_user_localgroup.Text;
             // An empty name does nothing.
             if (Temp_user_name.Length == 0)
             {
@@ -344,10 +339,10 @@ namespace Creator
             {
                 while (TempEnumerator.MoveNext())
                 {
-                    String = TempEnumerator.Current.ToString();
+                    name = TempEnumerator.Current.ToString();
                     // The duplicate check here is case-sensitive, while the computer name check
                     // below ignores case.
-                    if (string.Compare(String, Temp_user_name) == 0)
+                    if (string.Compare(name, Temp_user_name) == 0)
                     {
                         System.Windows.Forms.MessageBox.Show(GetLocalisedString(language, "user_exist_already"), Temp_user_name, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         return;
@@ -364,22 +359,19 @@ namespace Creator
                     if (Temp_user_groups.Length != 0)
                     {
                         // The password and the group are both stored before the lists are updated.
-                        user.Add(Temp_user_name, "pass", false, P_user_pass, true, true);
+                        user.Add(Temp_user_name, "pass", false, user_pass, true, true);
                         user.Add(Temp_user_name, "localgroup", false, Temp_user_groups, true, true);
                     }
                     else
                     {
-                        P_local_win_groups = win_cfg.Get("[" + l_windows_OS.Text + "]", "localgroup." + l_windows_language.Text);
-                        Point TempPoint;
-                        Point MousePosition = System.Windows.Forms.Control.MousePosition;
-                        TempPoint = MousePosition;
-                        FindGroups = new localgroup(language, P_local_win_groups, TempPoint);
+                        local_win_groups = win_cfg.Get("[" + l_windows_OS.Text + "]", "localgroup." + l_windows_language.Text);
+                        FindGroups = new localgroup(language, local_win_groups, MousePosition);
                         if (FindGroups.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
                             Temp_user_groups = FindGroups.groups;
                             if (Temp_user_groups.Length != 0)
                             {
-                                user.Add(Temp_user_name, "pass", false, P_user_pass, true, true);
+                                user.Add(Temp_user_name, "pass", false, user_pass, true, true);
                                 user.Add(Temp_user_name, "localgroup", false, Temp_user_groups, true, true);
                             }
                             else
@@ -393,8 +385,8 @@ namespace Creator
                         }
                     }
                     lV_user.Items.Add(Temp_user_name);
-                    P_user_number = lV_user.Items.Count;
-                    lV_user.Items[P_user_number - 1].SubItems.Add(Temp_user_groups);
+                    user_number = lV_user.Items.Count;
+                    lV_user.Items[user_number - 1].SubItems.Add(Temp_user_groups);
                     cB_autologin.Items.Add(Temp_user_name);
                     tB_user_pass.Text = "";
                     tB_user_pass_2.Text = "";
@@ -428,17 +420,17 @@ namespace Creator
         
         private void b_remove_user_Click(object sender, System.EventArgs e)
         {
-            int P_select;
-            string P_user_name = null;
+            int index;
+            string user_name = null;
             // The remove button is only enabled while a row is selected, so index 0 of
             // SelectedIndices exists here.
-            P_select = lV_user.SelectedIndices[0];
-            P_user_name = lV_user.Items[P_select].Text;
-            lV_user.Items.RemoveAt(P_select);
+            index = lV_user.SelectedIndices[0];
+            user_name = lV_user.Items[index].Text;
+            lV_user.Items.RemoveAt(index);
             // The user list and the autologin combo box are always filled in the same order, so
             // the same index removes the same user from both.
-            cB_autologin.Items.RemoveAt(P_select);
-            user.Delete(P_user_name);
+            cB_autologin.Items.RemoveAt(index);
+            user.Delete(user_name);
             // With no users left, autologin is switched off and locked.
             if (lV_user.Items.Count != 0)
             {
@@ -454,29 +446,25 @@ namespace Creator
         
         private void b_all_Click(object sender, System.EventArgs e)
         {
-            int P_i;
-            string P_state;
-            Button TempButton = null;
-            P_state = null;
-            ListViewItem.ListViewSubItem TempListViewSubItem = null;
-            TempButton = ((Button)sender);
-            if (ReferenceEquals(TempButton, b_all_on))
+            int i;
+            string state;
+            state = null;
+            if (ReferenceEquals(sender, b_all_on))
             {
-                P_state = "on";
+                state = "on";
             }
-            else if (ReferenceEquals(TempButton, b_all_off))
+            else if (ReferenceEquals(sender, b_all_off))
             {
-                P_state = "off";
+                state = "off";
             }
-            else if (ReferenceEquals(TempButton, b_all_def))
+            else if (ReferenceEquals(sender, b_all_def))
             {
-                P_state = "Standard";
+                state = "Standard";
             }
             // Column 2 of every component row is set to the state of the button that was pressed.
-            for (P_i = 0; P_i < lV_components.Items.Count; P_i += 1)
+            for (i = 0; i < lV_components.Items.Count; i += 1)
             {
-                TempListViewSubItem = new ListViewItem.ListViewSubItem(lV_components.Items[P_i], P_state);
-                lV_components.Items[P_i].SubItems[2] = TempListViewSubItem;
+                lV_components.Items[i].SubItems[2] = new ListViewItem.ListViewSubItem(lV_components.Items[i], state);
             }
         }
         
@@ -484,13 +472,12 @@ namespace Creator
         {
             Process TempProcess;
             string Temp_SP = null;
-            Exception TempException = null;
             try
             {
                 Enabled = false;
                 TempProcess = new Process();
                 // The service pack is unpacked into a temporary SP folder under the user's Templates
-                // folder, and the folder is removed again at 456.
+                // folder, and the folder is removed again after the update.
                 Temp_SP = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Templates) + "\\SP";
                 // Cover_Patch and Restore_Patch enclose the whole integration, before extraction and
                 // after the update.
@@ -531,8 +518,7 @@ namespace Creator
             catch (Exception ex)
             {
                 // The form, the covered patch and the unpacked folder are put back as after a run.
-                TempException = ex;
-                System.Windows.Forms.MessageBox.Show(TempException.ToString(), ".: b_SP_integrieren_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(ex.ToString(), ".: b_SP_integrieren_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 if (System.IO.Directory.Exists(Temp_SP))
                 {
                     System.IO.Directory.Delete(Temp_SP, true);
@@ -626,23 +612,22 @@ namespace Creator
         
         private void b_treiber_entfernen_Click(object sender, System.EventArgs e)
         {
-            int P_select;
-            Exception TempException = null;
-            string P_driver = null;
+            int index;
+            string driver = null;
             try
             {
                 // With no selection, the index is -1 and the exception is shown by the catch
                 // below.
-                P_select = lB_treiber.SelectedIndex;
-                P_driver = (string)(lB_treiber.Items[P_select]);
+                index = lB_treiber.SelectedIndex;
+                driver = (string)(lB_treiber.Items[index]);
                 // The driver folder is deleted before the list entry is removed, so the entry
                 // stays if the delete fails.
-                System.IO.Directory.Delete(P_treiber + "\\" + P_driver, true);
-                lB_treiber.Items.RemoveAt(P_select);
+                System.IO.Directory.Delete(P_treiber + "\\" + driver, true);
+                lB_treiber.Items.RemoveAt(index);
                 // The selection stays at the same index, so the next driver becomes selected.
-                if (lB_treiber.Items.Count > P_select)
+                if (lB_treiber.Items.Count > index)
                 {
-                    lB_treiber.SelectedIndex = P_select;
+                    lB_treiber.SelectedIndex = index;
                 }
                 calculate_custom_size();
                 ReadForm();
@@ -650,8 +635,7 @@ namespace Creator
             }
             catch (Exception ex)
             {
-                TempException = ex;
-                System.Windows.Forms.MessageBox.Show(TempException.ToString(), ".: b_treiber_entfernen_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(ex.ToString(), ".: b_treiber_entfernen_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         
@@ -672,10 +656,8 @@ namespace Creator
             string Temp_DateiName;
             OpenFileDialog OpenFileDialog1 = null;
             My TempMy;
-            int TempInt, TempLast;
+            int letzter_punkt, erster_punkt;
             System.IO.FileInfo TempFileInfo = null;
-            Temp_DateiName = null;
-            TempMy = null;
             OpenFileDialog1 = new OpenFileDialog();
             OpenFileDialog1.InitialDirectory = l_hotfix.Text;
             OpenFileDialog1.FileName = "";
@@ -685,14 +667,13 @@ namespace Creator
                 l_hotfix.Text = OpenFileDialog1.FileName;
                 TempFileInfo = new System.IO.FileInfo(l_hotfix.Text);
                 Temp_DateiName = TempFileInfo.Name;
-                TempLast = Temp_DateiName.IndexOf(".");
-                TempInt = Temp_DateiName.LastIndexOf(".");
-                // TempLast is the first dot and TempInt the last, so a rename is asked for unless
-                // the name is in 8.3 form: one dot, at most 8 characters before it and at most 3
-                // after. "Q123456.exe" passes (dot at 7, 11 - 7 = 4). A name without a dot of 4 or
+                erster_punkt = Temp_DateiName.IndexOf(".");
+                letzter_punkt = Temp_DateiName.LastIndexOf(".");
+                // A rename is asked for unless the name is in 8.3 form: one dot, at most 8
+                // characters before it and at most 3 after. "Q123456.exe" passes (dot at 7, 11 - 7 = 4). A name without a dot of 4 or
                 // more characters, such as "setup", gives 5 - (-1) = 6 and is also sent to the
                 // rename dialog.
-                if (TempInt > 8 || TempInt != TempLast || Temp_DateiName.Length - TempLast > 4)
+                if (letzter_punkt > 8 || letzter_punkt != erster_punkt || Temp_DateiName.Length - erster_punkt > 4)
                 {
                     TempMy = new My(language);
                     TempMy.l_datei_name_lang.Text = Temp_DateiName;
@@ -741,38 +722,37 @@ namespace Creator
         
         private void b_hotfix_remove_Click(object sender, System.EventArgs e)
         {
-            string P_hotfix = null;
-            int P_select;
-            int TempInt;
-            Exception TempException = null;
+            string hotfix = null;
+            int index;
+            int leerzeichen;
             try
             {
-                P_select = lB_hotfixes.SelectedIndex;
-                P_hotfix = (string)(lB_hotfixes.Items[P_select]);
+                index = lB_hotfixes.SelectedIndex;
+                hotfix = (string)(lB_hotfixes.Items[index]);
                 // A list entry may carry extra text after the first space. Only the part before it
                 // is the file name and the key in [Hotfixes].
-                TempInt = P_hotfix.IndexOf(" ");
-                if (TempInt != -1)
+                leerzeichen = hotfix.IndexOf(" ");
+                if (leerzeichen != -1)
                 {
-                    P_hotfix = P_hotfix.Substring(0, TempInt);
+                    hotfix = hotfix.Substring(0, leerzeichen);
                 }
                 // Marks the hotfix list as changed. A missing file is skipped, but the entry and
                 // the setting are still removed.
                 hotfixes_changed = true;
-                cd_settings.Delete("[Hotfixes]", P_hotfix);
-                P_hotfix = P_hotfixes + "\\" + P_hotfix;
+                cd_settings.Delete("[Hotfixes]", hotfix);
+                hotfix = P_hotfixes + "\\" + hotfix;
                 tP_hotfixes.Enabled = false;
                 this.Cursor = Cursors.WaitCursor;
-                if (System.IO.File.Exists(P_hotfix))
+                if (System.IO.File.Exists(hotfix))
                 {
-                    System.IO.File.Delete(P_hotfix);
+                    System.IO.File.Delete(hotfix);
                 }
                 tP_hotfixes.Enabled = true;
                 this.Cursor = Cursors.Default;
-                lB_hotfixes.Items.RemoveAt(P_select);
-                if (lB_hotfixes.Items.Count > P_select)
+                lB_hotfixes.Items.RemoveAt(index);
+                if (lB_hotfixes.Items.Count > index)
                 {
-                    lB_hotfixes.SelectedIndex = P_select;
+                    lB_hotfixes.SelectedIndex = index;
                 }
                 calculate_custom_size();
                 ReadForm();
@@ -780,8 +760,7 @@ namespace Creator
             }
             catch (Exception ex)
             {
-                TempException = ex;
-                System.Windows.Forms.MessageBox.Show(TempException.ToString(), ".: b_hotfix_remove_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(ex.ToString(), ".: b_hotfix_remove_Click :.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 tP_hotfixes.Enabled = true;
                 this.Cursor = Cursors.Default;
             }
@@ -789,48 +768,48 @@ namespace Creator
         
         private void b_hotfix_up_and_down(object sender, System.EventArgs e)
         {
-            int P_select;
-            object Temp = null;
-            P_select = lB_hotfixes.SelectedIndex;
-            Temp = (object)(lB_hotfixes.Items[P_select]);
+            int index;
+            object item = null;
+            index = lB_hotfixes.SelectedIndex;
+            item = lB_hotfixes.Items[index];
             // The item is removed before it is inserted at the new index. The up and down buttons
-            // are disabled at the list ends, so P_select stays within range.
-            lB_hotfixes.Items.RemoveAt(P_select);
+            // are disabled at the list ends, so index stays within range.
+            lB_hotfixes.Items.RemoveAt(index);
             if (ReferenceEquals(sender, b_hotfix_up))
             {
-                P_select -= 1;
+                index -= 1;
             }
             else
             {
-                P_select += 1;
+                index += 1;
             }
-            lB_hotfixes.Items.Insert(P_select, Temp);
-            lB_hotfixes.SelectedIndex = P_select;
+            lB_hotfixes.Items.Insert(index, item);
+            lB_hotfixes.SelectedIndex = index;
             // A change in order alone also counts as a change to the hotfixes.
             hotfixes_changed = true;
         }
         
         private void b_soft_step_add_Click(object sender, System.EventArgs e)
         {
-            string P_soft = null;
-            int P_steps;
+            string soft = null;
+            int steps;
             string Temp_String = null;
-            P_soft = lB_soft.Items[lB_soft.SelectedIndex].ToString();
-            Temp_String = software.Get(P_soft, "Steps");
+            soft = lB_soft.Items[lB_soft.SelectedIndex].ToString();
+            Temp_String = software.Get(soft, "Steps");
             if (Temp_String.Length != 0)
             {
-                P_steps = int.Parse(Temp_String);
+                steps = int.Parse(Temp_String);
             }
             else
             {
-                P_steps = 0;
+                steps = 0;
             }
             // Steps holds the count of steps for this entry, and a new step is stored under the
             // next number. With Steps "2" the text goes to Step_3 and Steps becomes "3". A missing
             // value starts at Step_1, and a non-numeric value makes int.Parse throw.
-            P_steps += 1;
-            software.Add(P_soft, "Step_" + P_steps.ToString(), tB_soft_step.Text, true);
-            software.Add(P_soft, "Steps", P_steps.ToString(), true);
+            steps += 1;
+            software.Add(soft, "Step_" + steps.ToString(), tB_soft_step.Text, true);
+            software.Add(soft, "Steps", steps.ToString(), true);
             // Calling the selection handler redraws the step list from the stored data.
             lB_soft_SelectedIndexChanged(lB_soft, null);
             tB_soft_step.Text = "";
@@ -845,15 +824,8 @@ namespace Creator
             int N;
             string Temp_File2;
             string Temp_File = null;
-            OpenFileDialog1 = null;
-            FolderBrowserDialog1 = null;
-            enu = null;
-            Temp_Soft = null;
-            Temp_File2 = null;
             int TempInt;
-            Kopieren TempKopieren = null;
             Temp_File = P_software + "\\" + tB_soft_name.Text;
-            N = 0;
             OpenFileDialog1 = new OpenFileDialog();
             FolderBrowserDialog1 = new FolderBrowserDialog();
             // Creates the Software folder so that files and folders can be copied into it.
@@ -898,7 +870,7 @@ namespace Creator
                         N = Temp_Soft.LastIndexOf("\\");
                         // N points at the last backslash and the substring keeps it, so
                         // "C:\dl\setup.exe" becomes Temp_File + "\setup.exe". The File_n values
-                        // stored at 782 also begin with that backslash.
+                        // stored below also begin with that backslash.
                         Temp_File2 = Temp_File + Temp_Soft.Substring(N, Temp_Soft.Length - N);
                         // If the chosen file already sits at the target, it is not copied onto
                         // itself.
@@ -929,9 +901,8 @@ namespace Creator
                 if (FolderBrowserDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     P_last_soft_dir = FolderBrowserDialog1.SelectedPath;
-                    TempKopieren = new Kopieren(language);
                     // In folder mode the whole chosen folder is copied under the software name.
-                    TempKopieren.Xcopy(FolderBrowserDialog1.SelectedPath, P_software + "\\" + tB_soft_name.Text);
+                    new Kopieren(language).Xcopy(FolderBrowserDialog1.SelectedPath, P_software + "\\" + tB_soft_name.Text);
                     software.Add(tB_soft_name.Text, "Directory", tB_soft_name.Text, true);
                     lB_soft.Items.Add(tB_soft_name.Text);
                     lB_soft.SelectedIndex = lB_soft.Items.Count - 1;
@@ -946,14 +917,14 @@ namespace Creator
         
         private void tB_soft_name_TextChanged(object sender, System.EventArgs e)
         {
-            int P_selection_start;
-            P_selection_start = tB_soft_name.SelectionStart;
+            int selection_start;
+            selection_start = tB_soft_name.SelectionStart;
             // Characters that are not valid in a file name are removed, separators included,
             // because the name becomes one folder under Software.
             tB_soft_name.Text = ClearFrom(tB_soft_name.Text, new string(System.IO.Path.GetInvalidFileNameChars()));
-            if (P_selection_start >= 0)
+            if (selection_start >= 0)
             {
-                tB_soft_name.SelectionStart = P_selection_start;
+                tB_soft_name.SelectionStart = selection_start;
             }
             if (tB_soft_name.Text.Length != 0)
             {
