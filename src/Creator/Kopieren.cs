@@ -253,14 +253,11 @@ namespace Creator
 			
 			IEnumerator ienum = null;
 			System.IO.FileInfo f = null;
-			FROM = null;
-			TO = null;
 
 			System.IO.DirectoryInfo d = null;
 
-			int last;
+			int prozent;
 
-			Exception ERRORMESSAGE = null;
 
 			try
 			{
@@ -301,11 +298,11 @@ namespace Creator
 					this.done += f.Length;
 					// Percent of bytes done, e.g. 50 of 200 gives 25. An empty tree (tocopy 0)
 					// shows 100 instead of dividing by zero.
-					last = this.tocopy > 0 ? (int)((this.done * 100) / this.tocopy) : 100;
+					prozent = this.tocopy > 0 ? (int)((this.done * 100) / this.tocopy) : 100;
 					// The window is repainted only when the percentage changes, not once per file.
-					if(this.pB_progress.Value != last)
+					if(this.pB_progress.Value != prozent)
 					{
-						this.pB_progress.Value = last;
+						this.pB_progress.Value = prozent;
 						this.Refresh();
 					}
 				}
@@ -326,9 +323,8 @@ namespace Creator
 				return true;
 
 			}
-			catch (Exception ERRORMESSAGE2)
+			catch (Exception ERRORMESSAGE)
 			{
-				ERRORMESSAGE = ERRORMESSAGE2;
 				MessageBox.Show(ERRORMESSAGE.ToString(), ".: Xcopy :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				return false;
 			}
@@ -339,8 +335,7 @@ namespace Creator
 		{
 			IEnumerator ie = null;
 			System.IO.FileInfo f;
-			int last;
-			Exception ERRORMESSAGE = null;
+			int prozent;
 
 			System.IO.DirectoryInfo d = null;
 			try
@@ -357,10 +352,10 @@ namespace Creator
 					f.Attributes = System.IO.FileAttributes.Normal;
 
 					this.done += f.Length;
-					last = this.tocopy > 0 ? (int)((this.done * 100) / this.tocopy) : 100;
-					if(this.pB_progress.Value != last)
+					prozent = this.tocopy > 0 ? (int)((this.done * 100) / this.tocopy) : 100;
+					if(this.pB_progress.Value != prozent)
 					{
-						this.pB_progress.Value = last;
+						this.pB_progress.Value = prozent;
 						this.Refresh();
 					}
 				}
@@ -379,9 +374,8 @@ namespace Creator
 				return true;
 
 			}
-			catch (Exception ERRORMESSAGE2)
+			catch (Exception ERRORMESSAGE)
 			{
-				ERRORMESSAGE = ERRORMESSAGE2;
 				MessageBox.Show(ERRORMESSAGE.ToString(), ".: SetAttrebutes :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				return false;
 			}
