@@ -258,7 +258,6 @@ namespace Creator
 
 			int prozent;
 
-
 			try
 			{
 				if(to.Exists != true)

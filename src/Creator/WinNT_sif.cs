@@ -21,7 +21,7 @@ namespace Creator
 
 		
 		public char quota;
-		public char dk;
+		public char semikolon;
 		public char doppelkreuz;
 
 		public ArrayList alist_of_WinNT_sif_reg;
@@ -47,7 +47,7 @@ namespace Creator
 						inquota = true;
 				}
 
-				if( str[i] == dk || str[i] == doppelkreuz )
+				if( str[i] == semikolon || str[i] == doppelkreuz )
 				{
 					if( inquota == false )
 					{
@@ -109,7 +109,6 @@ namespace Creator
 		/// </summary>
 		public void read_file( bool change )
 		{
-			Exception dummy = null;
 			try
 			{
 				this.clear();
@@ -117,8 +116,7 @@ namespace Creator
 			}
 			catch (Exception ERRORMESSAGE)
 			{
-				dummy = ERRORMESSAGE;
-				MessageBox.Show(dummy.ToString(), ".: read_file :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(ERRORMESSAGE.ToString(), ".: read_file :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
 
@@ -144,14 +142,12 @@ namespace Creator
 			string daten = null;
 			string zeile;
 			StringReader strr;
-			Exception ERRORMESSAGE;
 
 			try  
 			{
 				if(File.Exists( f ))
 				{	sr = new StreamReader( f, def, true, 4096 );
 					reg = "";
-					r_a = null;
 					c1 = "\"".ToCharArray();
 					c2 = "=".ToCharArray();
 
@@ -177,7 +173,7 @@ namespace Creator
 							// Non-empty lines before the first section are kept as the header
 							// text. Each such line overwrites the previous one, so only the last
 							// survives.
-							Name_ = zeile.ToString();
+							Name_ = zeile;
 						}
 						else 
 						{
@@ -227,9 +223,8 @@ namespace Creator
 					strr.Close();					
 				}
 			}
-			catch (Exception ERRORMESSAGE2)
+			catch (Exception ERRORMESSAGE)
 			{
-				ERRORMESSAGE = ERRORMESSAGE2;
 				if( sr != null ) sr.Close();
 				MessageBox.Show(ERRORMESSAGE.ToString(), ".: read_file :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
@@ -242,9 +237,6 @@ namespace Creator
 			IEnumerator ieb;
 			IEnumerator ie = null;
 			ArrayList al = null;
-			
-			tmp = null;
-			ieb = null;
 			
 			ie = alist_of_WinNT_sif_reg.GetEnumerator();
 			al = new ArrayList();
@@ -266,8 +258,7 @@ namespace Creator
 					}
 				}
 			}
-			object[] o = al.ToArray();
-			return o;
+			return al.ToArray();
 			
 		}
 
@@ -310,9 +301,6 @@ namespace Creator
 			WinNT_sif_reg winsif;
 			IEnumerator ie = null;
 			
-			winsif = null;
-			ieb = null;
-			
 			tmp = "";
 			ie = alist_of_WinNT_sif_reg.GetEnumerator();
 
@@ -351,9 +339,6 @@ namespace Creator
 			string tmp;
 			IEnumerator ieb;
 			IEnumerator ie = null;
-
-			tmp = null;
-			ieb = null;
 
 			ie = alist_of_WinNT_sif_reg.GetEnumerator();
 
@@ -460,15 +445,6 @@ namespace Creator
 			WinNT_sif_reg wr;
 			IEnumerator ie = null;
 
-
-			wr = null;
-			ieb = null;
-			wret = null;
-			NAME = null;
-			WERT = null;
-
-			Exception ERRORMESSAGE = null;
-
 			try
 			{
 				e = 0;
@@ -538,9 +514,8 @@ namespace Creator
 				}
 				sw.Close();
 			}
-			catch (Exception ERRORMESSAGE2)
+			catch (Exception ERRORMESSAGE)
 			{
-				ERRORMESSAGE = ERRORMESSAGE2;
 				MessageBox.Show(ERRORMESSAGE.ToString(), ".: write_file :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}
@@ -557,10 +532,6 @@ namespace Creator
 			WinNT_sif_reg.Eintrag wret;
 			IEnumerator ie;
 			IEnumerator ieb = null;
-
-			wr = null;
-			ie = null;						
-			wret = null;
 
 			//Trim 
 			Reg = Reg.Trim();
@@ -611,10 +582,6 @@ namespace Creator
 			WinNT_sif_reg.Eintrag wret;
 			IEnumerator ieb;
 			IEnumerator ie = null;
-
-			wr = null;
-			ieb = null;						
-			wret = null;
 
 			//Trim 
 			Reg = Reg.Trim();
@@ -687,7 +654,7 @@ namespace Creator
 						
 			quota = '"';
 			doppelkreuz = '#';
-			dk = ';';			
+			semikolon = ';';			
 			
 			alist_of_WinNT_sif_reg = new System.Collections.ArrayList();
 
@@ -700,8 +667,6 @@ namespace Creator
 		/// </summary>
 		public WinNT_sif( string P, Encoding enc )
 		{	
-			Exception dummy;
-
 			try
 			{
 				this.Path_to_WinNT_sif = P;
@@ -710,7 +675,7 @@ namespace Creator
 				this.Name_= "";
 			
 				this.quota = '"';
-				this.dk = ';';
+				this.semikolon = ';';
 				this.doppelkreuz = '#';
 
 				this.alist_of_WinNT_sif_reg = new System.Collections.ArrayList();
@@ -727,8 +692,7 @@ namespace Creator
 			}
 			catch (Exception ERRORMESSAGE)
 			{
-				dummy = ERRORMESSAGE;
-				MessageBox.Show(dummy.ToString(), ".: WinNT_sif :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(ERRORMESSAGE.ToString(), ".: WinNT_sif :.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 		}		
 	}
