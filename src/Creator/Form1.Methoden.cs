@@ -329,12 +329,12 @@ namespace Creator
 
 			tmp = 0;
         
-			FileInfo files = null;
+			FileInfo file = null;
  			myEnum = from.GetFiles().GetEnumerator();
  			while(myEnum.MoveNext())
  			{
-				files = (FileInfo) myEnum.Current;
- 				tmp = tmp + files.Length;
+				file = (FileInfo) myEnum.Current;
+ 				tmp = tmp + file.Length;
  			}
  
 			myEnum = from.GetDirectories().GetEnumerator();
@@ -521,7 +521,7 @@ namespace Creator
 		{
 			string prodspec_ini, dosnet_dir;
 			WinNT_sif prodspec_sif;
-			byte tmp;
+			bool tmp;
 
 			try
 			{
@@ -553,22 +553,22 @@ namespace Creator
 				dosnet_inf.clear();
 				prodspec_sif.clear();
 
-				tmp = 1;
+				tmp = true;
 
 			} //try
 			catch(Exception e)
 			{
 				MessageBox.Show(e.ToString(),".: ReadWindowsInfo :.",MessageBoxButtons.OK, MessageBoxIcon.Error);
-				tmp = 0;
+				tmp = false;
 			}
 
-			return tmp != 0;
+			return tmp;
 		}
 
 		public bool ReadWindowsInfo(string CPU)
 		{
 			string prodspec_ini, dosnet_dir, winnt_sif_dir;
-			byte tmp;
+			bool tmp;
 
 			try
 			{
@@ -663,7 +663,7 @@ namespace Creator
 				
 				Enabled = true;
 				Cursor = Cursors.Default ;
-				tmp = 1;
+				tmp = true;
 			} //try
 			catch(Exception e)
 			{
@@ -673,10 +673,10 @@ namespace Creator
 				
 				tP_quell_cd.Enabled = true;
 
-				tmp = 0;
+				tmp = false;
 			}
 
-			return tmp != 0;
+			return tmp;
 		}
 
 
