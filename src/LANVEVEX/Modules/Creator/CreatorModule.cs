@@ -24,10 +24,10 @@ namespace LANVEVEX.Modules.Creator
 
         public async Task<CreatorSignupResponseData> BecomeACreatorAsync(string brandName, CancellationToken cancellationToken = default)
         {
-            var functionGetProducts = _lanvevexCore.ReadyMasterFunction.GetHttpsCallable(FUNCTION_NAME_CREATOR_SIGNUP, false);
+            var function = _lanvevexCore.ReadyMasterFunction.GetHttpsCallable(FUNCTION_NAME_CREATOR_SIGNUP, false);
             // The caller's cancellation token is passed through, so an abandoned signup can stop
             // waiting on the remote call.
-            var result = await functionGetProducts.CallAsync<CreatorSignupRequestData, CreatorSignupResponseData>(new CreatorSignupRequestData
+            var result = await function.CallAsync<CreatorSignupRequestData, CreatorSignupResponseData>(new CreatorSignupRequestData
             {
                 brandName = brandName
             }, cancellationToken);
@@ -38,8 +38,8 @@ namespace LANVEVEX.Modules.Creator
         public async Task<CreatorSubmitItemResponseData> SubmitItemAsync(VirtualItem customizedItem,
             CancellationToken cancellationToken = default)
         {
-            var functionGetProducts = _lanvevexCore.ReadyMasterFunction.GetHttpsCallable(FUNCTION_NAME_CREATOR_ADD_ITEM, false);
-            var result = await functionGetProducts.CallAsync<CreatorSubmitItemRequestData, CreatorSubmitItemResponseData>(new CreatorSubmitItemRequestData
+            var function = _lanvevexCore.ReadyMasterFunction.GetHttpsCallable(FUNCTION_NAME_CREATOR_ADD_ITEM, false);
+            var result = await function.CallAsync<CreatorSubmitItemRequestData, CreatorSubmitItemResponseData>(new CreatorSubmitItemRequestData
             {
                 customizedItem = customizedItem
             }, cancellationToken);
@@ -49,20 +49,20 @@ namespace LANVEVEX.Modules.Creator
 
         public async Task<CreatorData> GetCreatorDataAsync(CancellationToken cancellationToken = default)
         {
-            var functionGetProducts = _lanvevexCore.ReadyMasterFunction.GetHttpsCallable(FUNCTION_NAME_CREATOR_GET, false);
+            var function = _lanvevexCore.ReadyMasterFunction.GetHttpsCallable(FUNCTION_NAME_CREATOR_GET, false);
             // Fetching creator data takes no arguments, so only the shared default base request is
             // sent.
-            var result = await functionGetProducts.CallAsync<BaseMigrationRequestData, CreatorData>(BaseMigrationRequestData.Default, cancellationToken);
+            var result = await function.CallAsync<BaseMigrationRequestData, CreatorData>(BaseMigrationRequestData.Default, cancellationToken);
 
             return result;
         }
 
         public async Task<ClaimCurrencyResponseData> ClaimCurrenciesAsync(CancellationToken cancellationToken = default)
         {
-            var functionGetProducts = _lanvevexCore.ReadyMasterFunction.GetHttpsCallable(FUNCTION_NAME_CREATOR_CLAIM_CURRENCY, false);
+            var function = _lanvevexCore.ReadyMasterFunction.GetHttpsCallable(FUNCTION_NAME_CREATOR_CLAIM_CURRENCY, false);
             // Claiming needs no arguments either. It acts on whatever the backend holds as
             // unclaimed for this creator.
-            var result = await functionGetProducts.CallAsync<BaseMigrationRequestData, ClaimCurrencyResponseData>(BaseMigrationRequestData.Default, cancellationToken);
+            var result = await function.CallAsync<BaseMigrationRequestData, ClaimCurrencyResponseData>(BaseMigrationRequestData.Default, cancellationToken);
 
             return result;
         }
